@@ -1,0 +1,90 @@
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+/// <summary>
+/// Holds no fields of its own; the data lives in properties and is persisted through PlayerPrefs.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 1)]
+public struct LeaderboardUserInfoData
+{
+	private const string FACEBOOK_ID_PREF = "Pref_FacebookFriendsID";
+
+	private const string FACEBOOK_NAME_PREF = "Pref_FacebookFriendsName";
+
+	private const string FACEBOOK_RANK_PREF = "Pref_FacebookFriendsRank";
+
+	private const string FACEBOOK_LEVEL_PREF = "Pref_FacebookFriendsLevel";
+
+	private const string COLLECTION_OPEN_LEADERBOARDS_PREF = "CollectionOpenLoaderboardsPref";
+
+	public string FacebookId { get; set; }
+
+	public string FbUserName { get; set; }
+
+	public int Rank { get; set; }
+
+	public int Level { get; set; }
+
+	/// <summary>
+	/// Builds an entry from the values given; nothing is written to prefs until SaveDataToPref.
+	/// </summary>
+	public static LeaderboardUserInfoData GetInstance(string faceBookId, string fbUserName, int rank, int level)
+	{
+		return new LeaderboardUserInfoData
+		{
+			FacebookId = faceBookId,
+			FbUserName = fbUserName,
+			Rank = rank,
+			Level = level
+		};
+	}
+
+	/// <summary>
+	/// Only one leaderboard entry is kept; each save overwrites the previous one.
+	/// </summary>
+	public static void SaveDataToPref(LeaderboardUserInfoData playerInfo)
+	{
+		PlayerPrefs.SetString("Pref_FacebookFriendsID", playerInfo.FacebookId);
+		PlayerPrefs.SetString("Pref_FacebookFriendsName", playerInfo.FbUserName);
+		PlayerPrefs.SetInt("Pref_FacebookFriendsRank", playerInfo.Rank);
+		PlayerPrefs.SetInt("Pref_FacebookFriendsLevel", playerInfo.Level);
+	}
+
+	/// <summary>
+	/// With nothing saved yet, this returns empty strings and zero rank and level.
+	/// </summary>
+	public static LeaderboardUserInfoData LoadDataFromPref()
+	{
+		return new LeaderboardUserInfoData
+		{
+			FacebookId = PlayerPrefs.GetString("Pref_FacebookFriendsID", string.Empty),
+			FbUserName = PlayerPrefs.GetString("Pref_FacebookFriendsName", string.Empty),
+			Rank = PlayerPrefs.GetInt("Pref_FacebookFriendsRank", 0),
+			Level = PlayerPrefs.GetInt("Pref_FacebookFriendsLevel", 0)
+		};
+	}
+
+	/// <summary>
+	/// Flag meant to carry across a scene change; it stays set until ClearPrefForSceneChange.
+	/// </summary>
+	public static void SavePrefForSceneChange()
+	{
+		PlayerPrefs.SetInt("CollectionOpenLoaderboardsPref", 1);
+	}
+
+	public static void ClearPrefForSceneChange()
+	{
+		PlayerPrefs.SetInt("CollectionOpenLoaderboardsPref", 0);
+	}
+
+	public static bool PrefSetForSceneChange()
+	{
+		// Only the exact value 1 counts as set; any other stored number reads as false.
+		int @int = PlayerPrefs.GetInt("CollectionOpenLoaderboardsPref", 0);
+		if (@int == 1)
+		{
+			return true;
+		}
+		return false;
+	}
+}

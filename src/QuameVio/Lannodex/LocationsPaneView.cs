@@ -1,0 +1,142 @@
+using System.Collections;
+using QuameVio.Lannodex.Collection;
+using QuameVio.Windowing;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace QuameVio.Lannodex
+{
+	/// <summary>
+	/// Location picker pane; builds one tile per location plus a trailing coming-soon tile.
+	/// </summary>
+	public class LocationsPaneView : BaseView<ILocationsPaneViewModel>
+	{
+		[SerializeField]
+		private CanvasGroup m_actualLocationsPaneCanvasGroup;
+
+		[SerializeField]
+		private LocationItemView m_LocationItemViewPrefab;
+
+		[SerializeField]
+		private GridLayoutGroup m_listItemParent;
+
+		[SerializeField]
+		private GameObject m_badgeObject;
+
+		[SerializeField]
+		private ContentSizeFitter m_contentSizeFitter;
+
+		[SerializeField]
+		private GameObject m_ftueScreenLocation;
+
+		[SerializeField]
+		private Button m_ftueButton;
+
+		private void Start()
+		{
+			// Starts hidden; something else must activate the pane.
+			base.gameObject.SetActive(false);
+		}
+
+		public void HidePane()
+		{
+			// Unlocked locations are marked seen before the tiles are torn down.
+			base.ViewModel.SaveLocationsSeen();
+			m_actualLocationsPaneCanvasGroup.alpha = 0f;
+			int childCount = m_listItemParent.transform.childCount;
+			for (int i = 0; i < childCount; i++)
+			{
+				// Children are destroyed while the cached views stay in LocationItemViews, so the
+				// cache holds destroyed objects after hiding.
+				Object.Destroy(m_listItemParent.transform.GetChild(i).gameObject);
+			}
+			if ((bool)m_ftueButton)
+			{
+				m_ftueButton.onClick.RemoveListener(HandleFtueButtonClicked);
+			}
+		}
+
+		private IEnumerator SetDisplayRoutine()
+		{
+			m_actualLocationsPaneCanvasGroup.alpha = 1f;
+			yield return StartCoroutine(CreateLocationViews());
+			// Waits a frame for the grid to lay out the new tiles; toggling the fitter then forces
+			// it to resize the content.
+			yield return new WaitForEndOfFrame();
+			if ((bool)m_contentSizeFitter)
+			{
+				m_contentSizeFitter.enabled = false;
+				m_contentSizeFitter.enabled = true;
+			}
+			yield return new WaitForEndOfFrame();
+			m_ftueScreenLocation.SetActive(base.ViewModel.ShouldShowFTUELocation);
+			if ((bool)m_ftueButton)
+			{
+				m_ftueButton.onClick.AddListener(HandleFtueButtonClicked);
+			}
+		}
+
+		private IEnumerator CreateLocationViews()
+		{
+			yield return null;
+			bool shouldBadge = false;
+			CollectionLocationData[] locations = base.ViewModel.GetAllLocations();
+			for (int i = 0; i < locations.Length; i++)
+			{
+				string text = locations[i].Id;
+				LocationItemView instance;
+				if (!base.ViewModel.LocationItemViews.TryGetValue(text, out instance))
+				{
+					instance = Object.Instantiate(m_LocationItemViewPrefab, m_listItemParent.transform);
+					base.ViewModel.LocationItemViews[text] = instance;
+				}
+				LocationItemViewModel locationItemViewModel = new LocationItemViewModel(locations[i], base.ViewModel.CollectionFSM, false);
+				instance.ViewModel = locationItemViewModel;
+				// Add throws on an Id that is already in the dictionary, so a second refresh
+				// without clearing it fails here.
+				base.ViewModel.LocationItemViewModels.Add(text, locationItemViewModel);
+				if (!locationItemViewModel.IsLocationSeen && !locationItemViewModel.LocationIsLocked)
+				{
+					shouldBadge = true;
+				}
+				// Removing a fresh anonymous delegate matches nothing; this view model is new each
+				// time anyway.
+				locationItemViewModel.LocationClickedEvent -= delegate
+				{
+					base.ViewModel.HandleLocationClicked();
+				};
+				locationItemViewModel.LocationClickedEvent += delegate
+				{
+					base.ViewModel.HandleLocationClicked();
+				};
+			}
+			string item = "comingSoonItem";
+			LocationItemView instance2;
+			if (!base.ViewModel.LocationItemViews.TryGetValue(item, out instance2))
+			{
+				instance2 = Object.Instantiate(m_LocationItemViewPrefab, m_listItemParent.transform);
+				base.ViewModel.LocationItemViews[item] = instance2;
+			}
+			// The coming-soon tile reuses the last location's data and needs at least one
+			// location, or this indexes out of range.
+			LocationItemViewModel viewModel = new LocationItemViewModel(locations[locations.Length - 1], base.ViewModel.CollectionFSM, true);
+			instance2.ViewModel = viewModel;
+			m_badgeObject.SetActive(shouldBadge);
+		}
+
+		private void HandleFtueButtonClicked()
+		{
+			base.ViewModel.FtueButtonClicked();
+		}
+
+		protected override void RefreshView()
+		{
+			StartCoroutine(SetDisplayRoutine());
+		}
+
+		protected override void RefreshProperty(string key)
+		{
+			RefreshView();
+		}
+	}
+}
