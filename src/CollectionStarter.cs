@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using QuameVio.UI.Popups;
 using UnityEngine;
 
 public partial class CollectionStarter : MonoBehaviour

@@ -101,7 +101,7 @@ public class LannodexPaneViewModel : BaseViewModel, ILannodexPaneViewModel
             if (MivilinDb.TryGetData(GraphicDatabase.npcGraphicData[i].npcId, out mivilinData))
             {
                 if (mivilinData.mivilinUnlockType == MivilinUnlockType.MISSION &&
-                    mivilinData.npcType == MivilinPlacemateType.Mt)
+                    mivilinData.npcType == NpcType.MIVILIN)
                 {
                     if (MivilinDb.NpcExists(mivilinData.mivilinId))
                     {
@@ -123,7 +123,7 @@ public class LannodexPaneViewModel : BaseViewModel, ILannodexPaneViewModel
             {
                 // Every unlock type other than MISSION counts as an event character.
                 if (mivilinData.mivilinUnlockType != MivilinUnlockType.MISSION &&
-                    mivilinData.npcType == MivilinPlacemateType.Mt)
+                    mivilinData.npcType == NpcType.MIVILIN)
                 {
                     if (MivilinDb.NpcExists(mivilinData.mivilinId))
                     {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 using Newtonsoft.Json;
 using Facebook.Unity;
 using QuameVio;
@@ -30,6 +29,8 @@ namespace Sony
         int fbConnectRewardAmount = 0;
 
         public const String PlayerPrefsRewardKey = "deepRewards";
+
+        void Start() { Init(); }
 
         public void Init()
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuameVio.Popups;
-using QuameVio.Shared;
 using QuameVio.Windowing;
 using UnityEngine;
 using Random = UnityEngine.Random;

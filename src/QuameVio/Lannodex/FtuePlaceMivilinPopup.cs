@@ -1,8 +1,5 @@
 using DG.Tweening;
-using SharedScripts.Ads;
 using QuameVio.BubbleShooter;
-using QuameVio.DebugConsole;
-using QuameVio.UnityUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using Facebook.Unity;
-using QuameVio.Audio;
 using QuameVio.BubbleShooter;
 using QuameVio.Frameworks.Localization;
 using QuameVio.Popups;

@@ -1,4 +1,3 @@
-using Tic2Dx;
 using QuameVio.Frameworks.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Tic2Dx;
 using QuameVio.Frameworks.Localization;
 using QuameVio.Windowing;
 using UnityEngine;

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public struct CollectionNpcGraphicData
+{
+    public string npcId;
+    public string graphicResourcePath;
+    public string npcAnimIdToPlay;
+}

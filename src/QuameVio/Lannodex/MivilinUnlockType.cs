@@ -1,0 +1,9 @@
+namespace QuameVio.Lannodex
+{
+    public enum MivilinUnlockType
+    {
+        MISSION,
+        EVENT,
+        GIFT
+    }
+}

@@ -1,0 +1,8 @@
+namespace QuameVio.Lannodex
+{
+    public enum NpcType
+    {
+        MIVILIN,
+        DECORATION
+    }
+}
