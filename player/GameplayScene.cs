@@ -38,7 +38,7 @@ namespace Player
             Set(boosters, "m_superFillButton", BoosterButton("SuperFillButton", boosters.transform));
             Set(boosters, "m_moreBubblesButton", BoosterButton("MoreBubblesButton", boosters.transform));
             Set(game, "m_levelInfoBoosterHud", boosters);
-            Label("LevelNumberText", game.transform, string.Empty);
+            Set(game, "m_levelNumberText", Label("LevelNumberText", game.transform, string.Empty));
 
             BuildPopups(mivilinDb, iconDb);
         }

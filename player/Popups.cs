@@ -40,6 +40,8 @@ namespace Player
             Set(initializer, "m_titleText", Label("TitleText", initializer.transform));
             Set(initializer, "m_bodyText", Label("BodyText", initializer.transform));
             Set(initializer, "m_image", Add<Image>("Image", initializer.transform));
+            Set(initializer, "m_okayButton", Button("OkayButton", initializer.transform));
+            Set(initializer, "m_popup", onePanel);
             Set(onePanel, "m_ftueInitializer", initializer);
 
             var hearts = Popup<QuameVio.Lannodex.UnlimitedHeartsPopup>("UnlimitedHeartsPopup");
