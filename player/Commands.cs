@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using QuameVio.Lannodex;
 using UnityEngine;
 
@@ -22,7 +23,7 @@ namespace Player
                     EngineHost.Frame();
                     return done ? "deeplink done\n" : "deeplink waiting\n";
                 case "friend":
-                    Facebook.Unity.FacebookGraph.AddFriendRequest(words[1], words[2], words[3], "Here is a heart");
+                    Facebook.Unity.FacebookGraph.AddFriendRequest(words.ElementAtOrDefault(1), words.ElementAtOrDefault(2), words.ElementAtOrDefault(3), "Here is a heart");
                     return string.Empty;
                 case "challenge":
                     return Challenge(words);
