@@ -1,7 +1,10 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using QuameVio.BubbleShooter;
+using QuameVio.ExampleProject;
 using QuameVio.Lannodex;
+using QuameVio.Popups;
 using UnityEngine;
 
 namespace Player
@@ -54,9 +57,95 @@ namespace Player
             return string.Empty;
         }
 
+        /// <summary>
+        /// Does what each dialog's future caller would: the set-up call with the given values,
+        /// the listeners, then the popup service opens it.
+        /// </summary>
         static string Open(string[] words)
         {
-            return "cannot open " + words[1] + "\n";
+            var popup = NewPopupService.Instance.GetPopup<AnimatorPopup>(words[1]);
+            if (popup == null)
+            {
+                return "cannot open " + words[1] + "\n";
+            }
+            switch (popup)
+            {
+                case DailyGiftCalendarPopup calendar:
+                    calendar.isProjectorUnlocked = words.Length > 3 && words[3] == "projector";
+                    calendar.dailyGiftDay = int.Parse(words[2]);
+                    break;
+                case DailyGiftAwardPopup award:
+                    OpenAward(award, words);
+                    break;
+                case UnlimitedHeartsPopup hearts:
+                    HeartService.Instance.AddUnlimitedMinutes(int.Parse(words[2]));
+                    hearts.Init(HeartService.Instance);
+                    break;
+                case MissionGoalPopup goal:
+                    goal.SetGoalLevel(int.Parse(words[2]));
+                    break;
+                case MinimapLoseProgressWarningPopup minimap:
+                    minimap.SetNumberOfLevelsToGo(int.Parse(words[2]));
+                    break;
+                case FtueOnePanelPopup onePanel:
+                    onePanel.InitPopup(new Ftue { titleId = "FindMivilin_Title", textId = "FindMivilin_Text" });
+                    break;
+            }
+            NewPopupService.Instance.OpenPopup(popup);
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// BOX BOOSTER QTY [NPCID] [DAY]: opening the box grants the reward, confirming a
+        /// character unlocks it in the save; close and cancel close the popup.
+        /// </summary>
+        static void OpenAward(DailyGiftAwardPopup award, string[] words)
+        {
+            var reward = new BoosterReward { booster = Enum.Parse<BoosterType>(words[3]), quantity = int.Parse(words[4]) };
+            int day = 0;
+            bool hasDay = words.Length > 5 && int.TryParse(words[words.Length - 1], out day);
+            reward.NPCID = words.Length > (hasDay ? 6 : 5) ? words[5] : null;
+            award.UpdatePopupData(Enum.Parse<PrizeBoxType>(words[2]), new RewardData { boosters = new[] { reward } }, hasDay ? day : (int?)null);
+
+            Action open = () => Grant(reward);
+            Action close = null;
+            Action<string, CollectNpcAnimController> unlock = (npcId, anim) =>
+            {
+                LannodexSaveService.Instance.playerData.unlockedNPCs.Add(npcId);
+                LannodexSaveService.Instance.Save();
+                UnityEngine.Object.Destroy(anim.gameObject);
+                close();
+            };
+            close = () =>
+            {
+                award.OpenEvent -= open;
+                award.CloseEvent -= close;
+                award.CancelEvent -= close;
+                award.UnlockNPCEvent -= unlock;
+                NewPopupService.Instance.ClosePopup(award);
+            };
+            award.OpenEvent += open;
+            award.CloseEvent += close;
+            award.CancelEvent += close;
+            award.UnlockNPCEvent += unlock;
+        }
+
+        static void Grant(BoosterReward reward)
+        {
+            var data = LannodexSaveService.Instance.playerData;
+            if (reward.booster == BoosterType.UnlimitedHearts)
+            {
+                HeartService.Instance.AddUnlimitedHours(reward.quantity);
+            }
+            else if (reward.booster == BoosterType.CoinsSingle)
+            {
+                data.coins += reward.quantity;
+            }
+            else if (reward.booster != BoosterType.NPCUnlock)
+            {
+                data.boosterInventory.Add(reward.booster, reward.quantity);
+            }
+            LannodexSaveService.Instance.Save();
         }
     }
 }

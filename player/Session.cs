@@ -142,6 +142,15 @@ namespace Player
             {
                 text.Append(" alpha=").Append(group.alpha.ToString("0.##", CultureInfo.InvariantCulture));
             }
+            if (t.localScale.x != 1f)
+            {
+                text.Append(" scale=").Append(t.localScale.x.ToString("0.##", CultureInfo.InvariantCulture));
+            }
+            var animator = go.GetComponent<Animator>();
+            if (animator != null)
+            {
+                text.Append(string.Concat(animator.Integers.Select(p => " " + p.Key + "=" + p.Value)));
+            }
             var button = go.GetComponent<Button>();
             if (button != null)
             {

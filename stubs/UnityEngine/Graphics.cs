@@ -54,6 +54,7 @@ namespace UnityEngine
         [NonSerialized] private Dictionary<string, int> m_ints = new Dictionary<string, int>();
         [NonSerialized] private Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
         [NonSerialized] public List<string> Triggers = new List<string>();
+        public IEnumerable<KeyValuePair<string, int>> Integers => m_ints;
 
         public void SetInteger(string name, int value) => m_ints[name] = value;
         public int GetInteger(string name) => m_ints.TryGetValue(name, out var v) ? v : 0;

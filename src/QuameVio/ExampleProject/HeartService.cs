@@ -81,8 +81,13 @@ namespace QuameVio.ExampleProject
 
         public void AddUnlimitedHours(int hours)
         {
+            AddUnlimitedMinutes(hours * 60);
+        }
+
+        public void AddUnlimitedMinutes(int minutes)
+        {
             long start = Math.Max(PlayerData.unlimitedHeartsEnd, Now.Ticks);
-            PlayerData.unlimitedHeartsEnd = start + TimeSpan.FromHours(hours).Ticks;
+            PlayerData.unlimitedHeartsEnd = start + TimeSpan.FromMinutes(minutes).Ticks;
             LannodexSaveService.Instance.Save();
         }
     }

@@ -55,12 +55,10 @@ namespace QuameVio.Lannodex
 
 				// Only the position within the week counts, e.g. 9 gives 2, so days one and two
 				// are shown.
-				int day = m_dailyGiftDay % 7;
+				int day = (m_dailyGiftDay - 1) % 7 + 1;
 
 				for (int i = 0; i < m_dayOneImages.Length; i++)
 				{
-                    // A remainder of 0 shows all seven days as claimed; day >= 7 alone never holds
-                    // after % 7.
                     m_dayOneImages[i].gameObject.SetActive(day >= 1 || day == 0 ); // 0 for the server when it's day 8
 				}
 				for (int i = 0; i < m_dayTwoImages.Length; i++)
@@ -91,8 +89,6 @@ namespace QuameVio.Lannodex
 				//Scale The current day
 				if(day == 1)
 				{
-					// Day seven's pop is reached only through day == 7, which % 7 never produces,
-					// so it does not run.
 					m_dayOneImages[1].transform.localScale = Vector3.zero;
 					m_dayOneImages[1].transform.DOScale (1f, 0.5f).SetDelay (0.5f);
 				}
