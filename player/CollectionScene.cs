@@ -72,8 +72,7 @@ namespace Player
         static void BuildServices()
         {
             var audio = Go("AudioManager", null);
-            audio.AddComponent<AudioSource>();
-            audio.AddComponent<AudioManager>();
+            Set(audio.AddComponent<AudioManager>(), "m_sfxSource", audio.AddComponent<AudioSource>());
 
             var deeplinks = Go("Deeplinks", null);
             var purchasing = deeplinks.AddComponent<Sony.DeeplinkPurchasing>();
@@ -193,6 +192,7 @@ namespace Player
                 Set(slot, "m_unlockedObject", Go("UnlockedObject", slot.transform, false));
                 Set(slot, "m_storedMark", Go("StoredMark", slot.transform, false));
                 Set(slot, "m_animator", slot.gameObject.AddComponent<Animator>());
+                Set(slot, "m_unlockSfx", new AudioClip { name = "MivilinUnlock" });
                 Set(slot, "m_placeButton", Button("PlaceButton", slot.transform));
                 slots[i] = slot;
             }

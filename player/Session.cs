@@ -77,7 +77,7 @@ namespace Player
             {
                 return;
             }
-            if (t.name == name || path.EndsWith("/" + name))
+            if (("/" + path).EndsWith("/" + name))
             {
                 found.Add(t.gameObject);
             }

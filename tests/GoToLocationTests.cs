@@ -105,7 +105,7 @@ namespace Lannodex.Tests
 
             var shown = Session.FindAll("LocationItemView(Clone)").Select(t => t.GetComponent<Animator>().GetInteger("State"));
             Assert.Equal(states, string.Join(" ", shown));
-            Assert.Equal(sounds, EngineHost.Log.Count(l => l.Contains("plays LocationUnlock")));
+            Assert.Equal(sounds, EngineHost.Log.Count(l => l.Contains("PlayOneShot LocationUnlock")));
         }
 
         [Theory]

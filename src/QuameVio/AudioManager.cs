@@ -32,14 +32,7 @@ namespace QuameVio
                 LogIt.Warn(this, "Cannot play a null clip");
                 return;
             }
-            if (m_sfxSource)
-            {
-                m_sfxSource.PlayOneShot(clip);
-            }
-            else
-            {
-                Debug.Log("AudioManager plays " + clip.name);
-            }
+            m_sfxSource.PlayOneShot(clip);
         }
     }
 }

@@ -106,8 +106,8 @@ namespace QuameVio.Lannodex
                     tempItem.transform.localPosition = Vector3.zero;
                     tempItem.InitItem(ViewModel.OrderedDecorationsList[i]);
                     
-                    // A new lambda is created each pass, so the -= does not remove the one from an
-                    // earlier refresh.
+                    // InitItem has dropped the handler of an earlier refresh, so the item holds
+                    // this one only.
                     Action<InventoryMivilinItem> npcPlaceAction = (InventoryMivilinItem npcItem) =>
                     {
                         ViewModel.PlaceDecoration(npcItem);

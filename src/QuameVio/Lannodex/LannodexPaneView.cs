@@ -103,8 +103,8 @@ namespace QuameVio.Lannodex
 					tempItem.transform.localPosition = Vector3.zero;
 					tempItem.InitItem(ViewModel.OrderedMissionLannodexList[i]);
 
-					// A new delegate is built on every pass, so this removal never matches the
-					// earlier one; repeated refreshes can leave several handlers on the same item.
+					// InitItem has dropped the handlers of an earlier refresh, so the item holds
+					// this one only.
 					System.Action<InventoryMivilinItem> npcPlaceAction = delegate(InventoryMivilinItem npcId)
 					{
 						ViewModel.PlaceMivilin(npcId);
