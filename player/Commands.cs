@@ -22,7 +22,15 @@ namespace Player
                 case "deeplink":
                     bool done = false;
                     Sony.Deeplinks.savedDeeplink = rest;
-                    Sony.Deeplinks.ProcessSavedDeeplink(() => done = true);
+                    try
+                    {
+                        Sony.Deeplinks.ProcessSavedDeeplink(() => done = true);
+                    }
+                    catch (Exception e)
+                    {
+                        // As Unity does with an exception in the link's handler: logged, the game goes on.
+                        Debug.LogException(e);
+                    }
                     EngineHost.Frame();
                     return done ? "deeplink done\n" : "deeplink waiting\n";
                 case "friend":

@@ -334,6 +334,7 @@ namespace Sony
         {
             try
             {
+                PlayerPrefs.DeleteKey(PlayerPrefsRewardKey + "_" + productId);
                 string encryptedJson = PlayerPrefs.GetString(PlayerPrefsRewardKey, null);
                 Dictionary<String, int> rewards = new Dictionary<String, int>();
                 if (!String.IsNullOrEmpty(encryptedJson))
@@ -390,6 +391,7 @@ namespace Sony
             MivilinInventory.AddCoins(fbConnectRewardAmount, CoinEffector.GIFTFBCONNECT);
             LannodexSaveService.Instance.Save();
             FbService.instance.LoginSuccessEvent -= HandleFBConnectReward;
+            fbConnectRewardAmount = 0;
         }
 
         // returned as IEnumerator to allow for dismissal via UI or wherever
