@@ -101,11 +101,6 @@ namespace Facebook.Unity
             }
         }
 
-        public static void LogOut()
-        {
-            AccessToken.CurrentAccessToken = null;
-        }
-
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             Debug.Log("FB: " + method + " " + query);

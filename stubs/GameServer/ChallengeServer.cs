@@ -20,7 +20,6 @@ namespace GameServer
     public static class ChallengeServer
     {
         private static readonly List<ChallengeScore> s_scores = new List<ChallengeScore>();
-        private static readonly List<string> s_collected = new List<string>();
         private static float s_endTime;
 
         public static bool Offline { get; set; }
@@ -46,7 +45,6 @@ namespace GameServer
             ActiveBlurbId = blurbId;
             s_endTime = Time.realtimeSinceStartup + minutes * 60f;
             s_scores.Clear();
-            s_collected.Clear();
         }
 
         public static void End()
@@ -64,12 +62,7 @@ namespace GameServer
         public static bool RewardDue(string playerId)
         {
             bool ended = ActiveBlurbId == null || s_endTime <= Time.realtimeSinceStartup;
-            return ended && s_scores.Exists(s => s.playerId == playerId) && !s_collected.Contains(playerId);
-        }
-
-        public static void CollectReward(string playerId)
-        {
-            s_collected.Add(playerId);
+            return ended && s_scores.Exists(s => s.playerId == playerId);
         }
 
         /// <summary>

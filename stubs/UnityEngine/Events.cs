@@ -13,9 +13,7 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => m_calls.Add(call);
         public void RemoveListener(UnityAction call) => m_calls.Remove(call);
-        public void RemoveAllListeners() => m_calls.Clear();
         public void AddPersistentListener(UnityAction call) => m_persistent.Add(call);
-        public int GetPersistentEventCount() => m_persistent.Count;
 
         public void Invoke()
         {

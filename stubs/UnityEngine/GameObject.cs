@@ -127,6 +127,5 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && !ReferenceEquals(m_gameObject, null) && m_gameObject.IsLive;
     }
 }

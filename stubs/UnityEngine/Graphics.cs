@@ -44,9 +44,7 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public void PlayOneShot(AudioClip clip) => Debug.Log("PlayOneShot " + (clip == null ? "null" : clip.name));
-        public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
     }
 
     public sealed class Animator : Behaviour

@@ -24,13 +24,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in m_coroutines.ToArray()) if (co.m_root == routine) co.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var co in m_coroutines.ToArray()) co.Stop();

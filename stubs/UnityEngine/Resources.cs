@@ -126,10 +126,6 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, s_settings);
-
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
     }
 
@@ -159,10 +155,8 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));
         public static void SetInt(string key, int value) => Set(key, new JValue(value));
-        public static void SetFloat(string key, float value) => Set(key, new JValue((double)value));
         public static string GetString(string key, string defaultValue) => Get(key, JTokenType.String)?.Value<string>() ?? defaultValue;
         public static int GetInt(string key, int defaultValue) => Get(key, JTokenType.Integer)?.Value<int>() ?? defaultValue;
-        public static float GetFloat(string key, float defaultValue) => Get(key, JTokenType.Float)?.Value<float>() ?? defaultValue;
         public static bool HasKey(string key) => Prefs().ContainsKey(key);
 
         public static void DeleteKey(string key)
