@@ -140,20 +140,14 @@ namespace Player
 
         static void Grant(BoosterReward reward)
         {
-            var data = LannodexSaveService.Instance.playerData;
-            if (reward.booster == BoosterType.UnlimitedHearts)
+            if (reward.booster == BoosterType.CoinsSingle)
             {
-                HeartService.Instance.AddUnlimitedHours(reward.quantity);
+                MivilinInventory.AddCoins(reward.quantity, CoinEffector.GIFTIAM);
             }
-            else if (reward.booster == BoosterType.CoinsSingle)
+            if (reward.booster != BoosterType.NPCUnlock)
             {
-                data.coins += reward.quantity;
+                HudPopups.GrantBooster(reward.booster, reward.quantity);
             }
-            else if (reward.booster != BoosterType.NPCUnlock)
-            {
-                data.boosterInventory.Add(reward.booster, reward.quantity);
-            }
-            LannodexSaveService.Instance.Save();
         }
     }
 }

@@ -133,7 +133,7 @@ namespace QuameVio.Lannodex
     /// <summary>
     /// The small message dialogs the HUDs share: popups registered under a name, with a child Text named "Message" for the value shown.
     /// </summary>
-    internal static class HudPopups
+    public static class HudPopups
     {
         public static int NextLevelNumber
         {
