@@ -58,6 +58,9 @@ namespace Player
                 case "online":
                     GameServer.ChallengeServer.Offline = false;
                     break;
+                case "score":
+                    GameServer.ChallengeServer.AddScore(words[2], words[3], int.Parse(words[4]));
+                    break;
                 default:
                     GameServer.ChallengeServer.Start(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
                     break;
@@ -95,12 +98,25 @@ namespace Player
                 case MinimapLoseProgressWarningPopup minimap:
                     minimap.SetNumberOfLevelsToGo(int.Parse(words[2]));
                     break;
+                case HeftysChallengeLeaderboardPopup leaderboard:
+                    // The end of a won challenge level: the victory flow, Home and Collect close it.
+                    leaderboard.InitPopup(ActiveChallengeData.challengeData != null ? new ActiveChallengeData() : null, LannodexSaveService.Instance.userId, true);
+                    leaderboard.HomeButtonClickedEvent -= CloseLeaderboard;
+                    leaderboard.HomeButtonClickedEvent += CloseLeaderboard;
+                    leaderboard.CollectButtonClickedEvent -= CloseLeaderboard;
+                    leaderboard.CollectButtonClickedEvent += CloseLeaderboard;
+                    break;
                 case FtueOnePanelPopup onePanel:
                     onePanel.InitPopup(new Ftue { titleId = "FindMivilin_Title", textId = "FindMivilin_Text" });
                     break;
             }
             NewPopupService.Instance.OpenPopup(popup);
             return string.Empty;
+        }
+
+        static void CloseLeaderboard()
+        {
+            NewPopupService.Instance.ClosePopup(NewPopupService.Instance.GetPopup<AnimatorPopup>("HeftysChallengeLeaderboardPopup"));
         }
 
         /// <summary>
@@ -119,7 +135,10 @@ namespace Player
             Action close = null;
             Action<string, CollectNpcAnimController> unlock = (npcId, anim) =>
             {
-                LannodexSaveService.Instance.playerData.unlockedNPCs.Add(npcId);
+                if (!LannodexSaveService.Instance.playerData.unlockedNPCs.Contains(npcId))
+                {
+                    LannodexSaveService.Instance.playerData.unlockedNPCs.Add(npcId);
+                }
                 LannodexSaveService.Instance.Save();
                 UnityEngine.Object.Destroy(anim.gameObject);
                 close();

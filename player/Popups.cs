@@ -96,6 +96,7 @@ namespace Player
             Set(award, "m_openButton", Button("OpenButton", award.transform));
             Set(award, "m_giftImage", Add<Image>("GiftImage", award.transform));
             Set(award, "m_boosterQuantityText", Label("BoosterQuantityText", award.transform));
+            Set(award, "m_sfxGiftOpen", new AudioClip { name = "GiftOpen" });
             Set(award, "m_iconDatabase", iconDb);
             Set(award, "m_mivilinDatabase", mivilinDb);
         }
@@ -103,9 +104,16 @@ namespace Player
         static void BuildChallengePopups()
         {
             var popup = Popup<HeftysChallengeLeaderboardPopup>("HeftysChallengeLeaderboardPopup");
-            Set(popup, "m_homeButton", Button("HomeButton", popup.transform));
+            var home = Button("HomeButton", popup.transform);
+            home.transform.localPosition = new Vector3(-150f, -300f, 0f);
+            Set(popup, "m_homeButton", home);
             Set(popup, "m_playButton", Button("PlayButton", popup.transform));
-            Set(popup, "m_collectButton", Button("CollectButton", popup.transform));
+            var collect = Button("CollectButton", popup.transform);
+            collect.transform.localPosition = new Vector3(150f, -300f, 0f);
+            Set(popup, "m_collectButton", collect);
+            var questIcon = Add<Image>("PapasQuestRewardIcon", popup.transform);
+            questIcon.enabled = false;
+            popup.papasQuestRewardIcon = questIcon;
             Set(popup, "m_challengeTimer", Label("ChallengeTimer", popup.transform));
             Set(popup, "m_challengeObjectiveText", Label("ChallengeObjectiveText", popup.transform));
             Set(popup, "m_nonFBStuff", Go("NonFBStuff", popup.transform));
@@ -129,6 +137,7 @@ namespace Player
             Set(mailbox, "m_mailGrid", Add<GridLayoutGroup>("MailGrid", messages.transform));
             Set(mailbox, "m_mailItemPrefab", EngineHost.Prefab(MailItemPrefab));
             Set(mailbox, "m_facebookButton", Button("FacebookButton", mailbox.transform));
+            Set(mailbox, "m_heartSFX", new AudioClip { name = "Heart" });
             Set(mailbox, "m_neverFacebookObject", Go("NeverFacebookObject", mailbox.transform));
             Set(mailbox, "m_regularObject", Go("RegularObject", mailbox.transform, false));
 

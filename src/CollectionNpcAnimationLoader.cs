@@ -75,8 +75,7 @@ public class CollectionNpcAnimationLoader
     #region PRIVATE_FUNCTIONS
 
     /// <summary>
-    /// Every path that has a callback invokes it once, with null on failure, except the non-prefab
-    /// branch below.
+    /// Every path that has a callback invokes it once, with null on failure.
     /// </summary>
     private IEnumerator LoadInstantiatedNpcAnim(string npcId, CollectionNpcAnimationData npcAnimationData, Action<CollectNpcAnimController> loadedCallback, Transform parent = null)
     {
@@ -93,7 +92,6 @@ public class CollectionNpcAnimationLoader
             yield break;
         }
 
-        // In this branch the callback is never invoked, so a caller waiting on it gets no result.
         if (!npcAnimationData.UsePrefab)
         {
             // Collection Npc Animations should only ever be local
@@ -125,11 +123,14 @@ public class CollectionNpcAnimationLoader
             if(missingAtLeastOneFile)
             {
                 LogIt.Error(this, "missingAtLeastOneFile");
+                loadedCallback.Invoke(null);
+                yield break;
             }
 
-            // Reached even when a file is missing, so an empty path makes ReadAllText throw.
             string animJson = File.ReadAllText(animJsonLocalPath);
             byte[] animAtlasBytes = File.ReadAllBytes(animAtlasLocalPath);
+            // No animation is built from the files here, so the caller gets null.
+            loadedCallback.Invoke(null);
             yield break;
         }
 

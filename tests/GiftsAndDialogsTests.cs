@@ -48,6 +48,7 @@ namespace Lannodex.Tests
 
             Game.Click("OpenButton");
             Assert.True(HeartService.Instance.unlimitedHeartsActive);
+            Assert.Contains("PlayOneShot GiftOpen", EngineHost.Log);
             Game.Click("DailyGiftAwardPopup/ConfirmButton");
             Game.Wait(0.5f);
 
@@ -93,10 +94,12 @@ namespace Lannodex.Tests
             Assert.Equal(shown, TextOf("BoosterQuantityText"));
         }
 
-        [Fact]
-        public void CharacterRewardLoadsItsAnimationAndConfirmHandsItOn()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CharacterRewardLoadsItsAnimationAndConfirmHandsItOnOnce(bool unlockedBefore)
         {
-            Start();
+            Start(s => { if (unlockedBefore) s.unlockedNPCs.Add("Lily"); });
 
             Run("open DailyGiftAwardPopup Silver NPCUnlock 1 Lily");
             Game.Wait(0.5f);
@@ -189,10 +192,11 @@ namespace Lannodex.Tests
         {
             Start();
 
-            Run("open UnlimitedHeartsPopup 61");
+            Run("open UnlimitedHeartsPopup 1500");
             Game.Wait(0.5f);
-            Assert.Equal("01:00:59", TextOf("TimerText"));
-            Game.Wait(61);
+            Assert.Equal("24:59:59", TextOf("TimerText"));
+            Game.Save.unlimitedHeartsEnd -= TimeSpan.FromHours(24).Ticks;
+            Game.Wait(1);
             Assert.Equal("59:58", TextOf("TimerText"));
             Game.Wait(3600);
 

@@ -69,6 +69,7 @@ namespace Lannodex.Tests
         public void LocationsPaneBadgesNewUnlockedTilesAndMarksThemSeenWhenHidden()
         {
             Game.Start(save => save.highestLevelCompletedIndex = 4);
+            Assert.NotNull(Game.Find("LocationsTabBadge"));
             OpenLocations();
 
             Assert.NotNull(Game.Find("LocationsPaneView/BadgeObject"));
@@ -83,6 +84,7 @@ namespace Lannodex.Tests
             Game.Wait(4);
             Assert.Null(Game.Find("LocationsPaneView"));
             Assert.Equal(new[] { "springLocation", "winterLocation" }, Game.Save.locationsSeenInventory);
+            Assert.Null(Game.Find("LocationsTabBadge"));
 
             OpenLocations();
             Assert.Null(Game.Find("LocationsPaneView/BadgeObject"));
@@ -120,8 +122,8 @@ namespace Lannodex.Tests
             Assert.Equal("springLocation_bg", Game.Get<RawImage>("BackgroundRawImage").texture.name);
             if (button != "LocationFTUEButton")
             {
-                Game.Get<CollectionPanesController>("CollectionPanes").ShouldShowLocationFTUE = button == "FtueButton";
                 OpenLocations();
+                Assert.NotNull(Game.Find("FtueScreenLocation"));
             }
 
             Assert.Equal("winterLocation_bg", ClickAndWatchBackground(button, n));

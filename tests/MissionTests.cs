@@ -32,9 +32,11 @@ namespace Lannodex.Tests
         public void MissionPaneShowsNextLevelAndCharacterAndPlayLoadsGameplay()
         {
             Game.Start(d => { d.highestLevelCompletedIndex = 3; d.missionShownId = "Pipsy"; d.lastVisitLevelIndex = 3; });
+            ChallengeServer.Start("HeftysChallenge_Blurb", 2);
 
             Game.Click("MissionTabButton");
             Game.Wait(1);
+            Assert.Null(Game.Find("HeftysChallengeTimer"));
 
             Assert.Equal("5", Game.Get<Text>("PlayButtonText").text);
             Assert.Equal("Pipsy", Game.Get<Image>("ObjectiveImage").sprite.name);
@@ -63,16 +65,16 @@ namespace Lannodex.Tests
             {
                 Assert.Equal(name == shown, Game.Find("MissionPaneView/" + name) != null);
             }
-            Assert.Matches(timer, Game.Get<Text>("HeftysChallengeTimer").text);
+            Assert.Matches(timer, Game.Find("MissionPaneView").transform.Find("HeftysChallengeObject/HeftysChallengeTimer").GetComponent<Text>().text);
         }
 
         [Fact]
         public void ChallengeLeaderboardEnablesPlayAfterScoresAndPlayStartsChallenge()
         {
             StartWithoutMissions();
-            ChallengeServer.Start("HeftysChallenge_Blurb", 2);
-            ChallengeServer.AddScore(LannodexSaveService.Instance.userId, "Me", 120);
-            ChallengeServer.AddScore("other", "Ann", 300);
+            Player.Session.Execute("challenge HeftysChallenge_Blurb 2");
+            Player.Session.Execute("challenge score " + LannodexSaveService.Instance.userId + " Me 120");
+            Player.Session.Execute("challenge score f1 Ann 300");
 
             OpenLeaderboard(false);
 
@@ -111,35 +113,32 @@ namespace Lannodex.Tests
         }
 
         [Fact]
-        public void VictoryFlowHomeThenCollectReachListenersAndQuestIconFlies()
+        public void VictoryFlowHomeThenCollectCloseItAndQuestIconFliesHome()
         {
             StartWithoutMissions();
             ChallengeServer.Start("HeftysChallenge_Blurb", 1);
-            var popup = NewPopupService.Instance.GetPopup<HeftysChallengeLeaderboardPopup>(Leaderboard);
-            var icon = new GameObject("QuestRewardIcon").AddComponent<Image>();
-            popup.papasQuestRewardIcon = icon;
             PapaQuestService.instance.hasCompletedQuest = true;
-            var home = popup.transform.Find("HomeButton");
-            home.localPosition = new Vector3(40, -30, 0);
-            int homeClicks = 0, collectClicks = 0;
-            popup.HomeButtonClickedEvent += () => homeClicks++;
-            popup.CollectButtonClickedEvent += () => collectClicks++;
 
             OpenLeaderboard(true);
             Game.Wait(2.5f);
 
             Assert.Null(Game.Find(Leaderboard + "/CollectButton"));
-            Assert.Same(popup.transform, icon.transform.parent);
-            Assert.True((icon.transform.position - home.position).magnitude < 0.01f);
-            Assert.Equal(Vector3.zero, icon.transform.localScale);
+            var icon = Game.Find(Leaderboard + "/PapasQuestRewardIcon").transform;
+            Assert.True((icon.position - Game.Find(Leaderboard + "/HomeButton").transform.position).magnitude < 0.01f);
+            Assert.Equal(Vector3.zero, icon.localScale);
             Assert.NotNull(Game.Find("AlertBadgeObject"));
             Game.Click(Leaderboard + "/HomeButton");
+            Game.Wait(0.5f);
+            Assert.Empty(OpenPopupNames());
+
             Game.Wait(60);
+            OpenLeaderboard(true);
+            Game.Wait(0.5f);
             Assert.Null(Game.Find(Leaderboard + "/HomeButton"));
             Assert.Null(Game.Find(Leaderboard + "/PlayButton"));
             Game.Click(Leaderboard + "/CollectButton");
-            Assert.Equal(1, homeClicks);
-            Assert.Equal(1, collectClicks);
+            Game.Wait(0.5f);
+            Assert.Empty(OpenPopupNames());
         }
 
         [Theory]
@@ -196,9 +195,7 @@ namespace Lannodex.Tests
         {
             if (victory)
             {
-                var popup = NewPopupService.Instance.GetPopup<HeftysChallengeLeaderboardPopup>(Leaderboard);
-                popup.InitPopup(new ActiveChallengeData(), LannodexSaveService.Instance.userId, true);
-                NewPopupService.Instance.OpenPopup(popup);
+                Assert.Equal(string.Empty, Player.Session.Execute("open " + Leaderboard));
                 return;
             }
             Game.Click("MissionTabButton");

@@ -68,6 +68,7 @@ namespace Lannodex.Tests
         [InlineData(new[] { "ProjectorDecor" }, new string[0], false, true)]
         [InlineData(new[] { "Lily", "Frostbite", "ProjectorDecor" }, new[] { "Bloop" }, true, true)]
         [InlineData(new[] { "Lily", "ProjectorDecor" }, new[] { "Bloop" }, false, true)]
+        [InlineData(new[] { "Lily", "Nobody" }, new[] { "Lily" }, false, false)]
         public void BadgesCountUnlockedOfEachTypeAgainstSeen(string[] unlocked, string[] seen, bool lannodex, bool decorations)
         {
             Game.Start(d => { d.unlockedNPCs.AddRange(unlocked); d.lannodexSeenInventory.AddRange(seen); });
@@ -138,7 +139,9 @@ namespace Lannodex.Tests
             Assert.False(Game.Get<Animator>("PaneAnimator").GetBool("SlideIn"));
             Game.Wait(0.5f);
             Assert.Equal(1, Flying("Lily"));
-            Assert.InRange(EngineHost.Roots.Last(r => r.name == "Lily(Clone)").transform.position.x, 1f, 119f);
+            var flying = EngineHost.Roots.Last(r => r.name == "Lily(Clone)").transform;
+            Assert.InRange(flying.position.x, 1f, 119f);
+            Assert.InRange(flying.localScale.x, 0.14f, 0.4f);
             Game.Wait(1.5f);
             Assert.Equal(0, Flying("Lily"));
             var placed = Assert.Single(Game.Save.placematPositions.npcs);
@@ -270,16 +273,26 @@ namespace Lannodex.Tests
             Game.Start();
             var runner = Game.Get<CollectionPanesController>("CollectionPanes");
             var loader = new CollectionNpcAnimationLoader(runner);
-            foreach (string path in new[] { "", "CollectionAnims/Nobody" })
+            string downloads = System.IO.Path.Combine(Application.persistentDataPath, "downloads");
+            System.IO.Directory.CreateDirectory(downloads);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(downloads, "Pipsy.atlas"), "{}");
+            var cases = new[]
             {
-                var anim = loader.GetAnimInstanceAsync("Pipsy", new CollectionNpcAnimationData { UsePrefab = true, animResourcePath = path });
+                new CollectionNpcAnimationData { UsePrefab = true, animResourcePath = "" },
+                new CollectionNpcAnimationData { UsePrefab = true, animResourcePath = "CollectionAnims/Nobody" },
+                new CollectionNpcAnimationData { AtlasFilename = "Pipsy.atlas", TextureFilenames = new[] { "Pipsy.png" } },
+                new CollectionNpcAnimationData { AtlasFilename = "Pipsy.atlas", TextureFilenames = new string[0] },
+            };
+            foreach (var data in cases)
+            {
+                var anim = loader.GetAnimInstanceAsync("Pipsy", data);
                 WaitFor(anim);
                 Assert.Null(anim.anim);
             }
             var graphic = new CollectionNpcGraphicLoader(runner).GetGraphicInstanceAsync("Nobody");
             WaitFor(graphic);
             Assert.Null(graphic.graphic);
-            Assert.Equal(3, EngineHost.Log.Count(l => l.Contains("empty path") || l.Contains("null loadedPrefab") || l.Contains("find npcAnimData")));
+            Assert.Equal(4, EngineHost.Log.Count(l => l.Contains("empty path") || l.Contains("null loadedPrefab") || l.Contains("find npcAnimData") || l.Contains("missingAtLeastOneFile")));
         }
     }
 }

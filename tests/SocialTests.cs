@@ -66,6 +66,7 @@ namespace Lannodex.Tests
 
             Game.Click("AcceptButton");
             Assert.Equal(4, Game.Save.hearts);
+            Assert.Contains("PlayOneShot Heart", EngineHost.Log);
             Assert.Equal(new[] { "f2" }, FacebookGraph.Requests.Select(r => r.fromId));
             Assert.Equal("Ann" + L("AskHeart_Text"), Mails()[0]);
         }

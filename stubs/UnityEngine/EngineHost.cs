@@ -41,8 +41,9 @@ namespace UnityEngine
             foreach (var b in s_behaviours.ToArray())
                 if (!b.m_destroyed && b.m_enabledSent && b.m_started) Send(b, "Update");
             s_behaviours.RemoveAll(b => b.m_destroyed);
-            Resume(c => c.m_kind == 1 && c.m_frame < s_frame || c.m_kind == 3 && c.m_op.isDone);
+            // The tween library updates in Update, before the coroutines resume.
             TweenManager.Step(Time.deltaTime);
+            Resume(c => c.m_kind == 1 && c.m_frame < s_frame || c.m_kind == 3 && c.m_op.isDone);
             Resume(c => c.m_kind == 2);
             while (s_destroyQueue.Count > 0)
             {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
+using QuameVio.Lannodex.Collection;
 using QuameVio.ToolTips;
 using UnityEngine;
 using UnityEngine.UI;
@@ -200,6 +201,24 @@ namespace QuameVio.Lannodex
             {
                 ShowDecorationsBadge(false);
             }
+
+            // An unlocked location missing from the seen list badges the locations tab; when that
+            // location is winterLocation, the locations pane also shows its first-time screen.
+            bool hasUnseenLocation = false;
+            CollectionLocationData[] locations = CollectionLocationDatabase.Instance.GetAllLocations();
+            for (int i = 0; i < locations.Length; i++)
+            {
+                if (CollectionLocationDatabase.IsUnlocked(locations[i], LannodexSaveService.Instance.playerData)
+                    && !LannodexSaveService.Instance.playerData.locationsSeenInventory.Contains(locations[i].Id))
+                {
+                    hasUnseenLocation = true;
+                    if (locations[i].Id == "winterLocation")
+                    {
+                        ShouldShowLocationFTUE = true;
+                    }
+                }
+            }
+            ShowLocationsBadge(hasUnseenLocation);
         }
 
         /// <summary>
@@ -422,6 +441,10 @@ namespace QuameVio.Lannodex
             {
                 m_locationsPaneView.HidePane();
                 m_locationsPaneView.gameObject.SetActive(false);
+            }
+            if (m_locationsTabBadge)
+            {
+                m_locationsTabBadge.SetActive(false);
             }
         }
 

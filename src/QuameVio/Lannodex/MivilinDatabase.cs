@@ -49,7 +49,7 @@ namespace QuameVio.Lannodex
             if (data == null)
             {
                 LogIt.Error(this, "No data for npc " + mivilinId);
-                return default(NpcType);
+                return NpcType.NONE;
             }
             return data.npcType;
         }

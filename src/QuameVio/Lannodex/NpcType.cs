@@ -3,6 +3,7 @@ namespace QuameVio.Lannodex
     public enum NpcType
     {
         MIVILIN,
-        DECORATION
+        DECORATION,
+        NONE
     }
 }

@@ -47,11 +47,11 @@ namespace QuameVio.Lannodex
                 if (m_heartService.unlimitedHeartsTimeLeft != null)
                 {
                     System.TimeSpan timeSpan = m_heartService.unlimitedHeartsTimeLeft.Value;
-                    // Hours are shown only when at least one is left; days are never shown, so at
-                    // 1 day 2 h the text reads 02:mm:ss.
-                    if (timeSpan.Hours > 0)
+                    // Hours are shown only when at least one is left, whole days counted in them,
+                    // so at 1 day 2 h the text reads 26:mm:ss.
+                    if (timeSpan.TotalHours >= 1)
                     {
-                        m_timerText.text = string.Format("{0:00}:{1:00}:{2:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+                        m_timerText.text = string.Format("{0:00}:{1:00}:{2:00}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
                     }
                     else
                     {
