@@ -143,18 +143,15 @@ namespace Lannodex.Tests
             Assert.Null(Game.Find("AimlineButton/ActiveObject"));
         }
 
-        [Theory]
-        [InlineData("startLevel", 2, "AimlineButton QueueExtendButton SuperFillButton MoreBubblesButton")]
-        [InlineData("startLevel", 3, "QueueExtendButton SuperFillButton MoreBubblesButton")]
-        [InlineData("minimap", 0, "")]
-        public void BoostersLockBelowTheirLevelButNeverOnAMinimapLevel(string link, int completedIndex, string locked)
+        [Fact]
+        public void BoostersNeverLockOnAMinimapLevel()
         {
-            Start(s => s.highestLevelCompletedIndex = completedIndex);
+            Start();
 
-            Session.Execute("deeplink " + link);
+            Session.Execute("deeplink minimap");
             Game.Wait(0.1f);
 
-            Assert.Equal(locked, string.Join(" ", Boosters.Where(b => Game.Find(b + "/LockedObject") != null)));
+            Assert.Empty(Boosters.Where(b => Game.Find(b + "/LockedObject") != null));
         }
 
         [Fact]

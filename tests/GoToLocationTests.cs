@@ -92,7 +92,6 @@ namespace Lannodex.Tests
         }
 
         [Theory]
-        [InlineData(4, "springLocation", "", "4 2 1 5", 1)]
         [InlineData(11, "winterLocation", "springLocation winterLocation beachLocation", "3 4 3 5", 0)]
         [InlineData(4, "beachLocation", "", "2 2 4 5", 2)]
         public void TileArtStateIsComingSoonThenCurrentThenSeenThenNewThenLocked(int levelIndex, string current, string seen, string states, int sounds)

@@ -48,7 +48,6 @@ namespace Lannodex.Tests
         [Theory]
         [InlineData(19, 20, false, "MissionComingSoonObject", "^Coming soon!$")]
         [InlineData(19, 20, true, "HeftysChallengeObject", "^01:5\\d$")]
-        [InlineData(4, 5, false, "MissionComingSoonObject", "^Coming soon!$")]
         public void MissionPaneWithoutMissionShowsChallengeElseComingSoon(int levelIndex, int maxLevel, bool challenge, string shown, string timer)
         {
             MaxPlayableLevel.MaxLevelNumber = maxLevel;

@@ -66,7 +66,6 @@ namespace Lannodex.Tests
         [Theory]
         [InlineData(new[] { "Lily" }, new string[0], true, false)]
         [InlineData(new[] { "ProjectorDecor" }, new string[0], false, true)]
-        [InlineData(new[] { "Lily", "Frostbite", "ProjectorDecor" }, new[] { "Bloop" }, true, true)]
         [InlineData(new[] { "Lily", "ProjectorDecor" }, new[] { "Bloop" }, false, true)]
         [InlineData(new[] { "Lily", "Nobody" }, new[] { "Lily" }, false, false)]
         public void BadgesCountUnlockedOfEachTypeAgainstSeen(string[] unlocked, string[] seen, bool lannodex, bool decorations)

@@ -30,7 +30,10 @@ namespace Sony
 
         public const String PlayerPrefsRewardKey = "deepRewards";
 
-        void Start() { Init(); }
+        void Start()
+        {
+            Init();
+        }
 
         public void Init()
         {

@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InBack, OutBack }
+    public enum Ease { OutQuad, OutBack }
 
     public abstract class Tween
     {
@@ -34,15 +34,12 @@ namespace DG.Tweening
         internal Func<Vector3> m_get;
         internal Action<Vector3> m_set;
         internal Vector3 m_from, m_to;
-        internal bool m_snapping;
 
         internal override void Begin() => m_from = m_get();
 
         internal override void Apply(float eased)
         {
-            var v = Vector3.LerpUnclamped(m_from, m_to, eased);
-            if (m_snapping) v = new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z));
-            m_set(v);
+            m_set(Vector3.LerpUnclamped(m_from, m_to, eased));
         }
     }
 
@@ -74,13 +71,6 @@ namespace DG.Tweening
             const float s = 1.70158f;
             switch (ease)
             {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1 - MathF.Cos(t * MathF.PI / 2);
-                case Ease.OutSine: return MathF.Sin(t * MathF.PI / 2);
-                case Ease.InOutSine: return -(MathF.Cos(MathF.PI * t) - 1) / 2;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - MathF.Pow(-2 * t + 2, 2) / 2;
-                case Ease.InBack: return t * t * ((s + 1) * t - s);
                 case Ease.OutBack: t -= 1; return t * t * ((s + 1) * t + s) + 1;
                 default: return 1 - (1 - t) * (1 - t);
             }
@@ -89,9 +79,9 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        static Tweener Add(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 to, float duration, bool snapping = false)
+        static Tweener Add(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 to, float duration)
         {
-            var t = new Vector3Tweener { m_target = target, m_get = get, m_set = set, m_to = to, m_duration = duration, m_snapping = snapping };
+            var t = new Vector3Tweener { m_target = target, m_get = get, m_set = set, m_to = to, m_duration = duration };
             TweenManager.s_tweens.Add(t);
             return t;
         }
@@ -101,8 +91,8 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) =>
             Add(target, () => target.localScale, v => target.localScale = v, endValue, duration);
 
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            Add(target, () => target.position, v => target.position = v, endValue, duration, snapping);
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration) =>
+            Add(target, () => target.position, v => target.position = v, endValue, duration);
     }
 
     public static class TweenSettingsExtensions

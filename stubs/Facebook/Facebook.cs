@@ -23,12 +23,10 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        IEnumerable<string> To { get; }
     }
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     internal class Result : IGraphResult, IAppRequestResult, ILoginResult
@@ -37,8 +35,6 @@ namespace Facebook.Unity
         public string RawResult { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
         public Texture2D Texture { get; set; }
-        public IEnumerable<string> To { get; set; }
-        public AccessToken AccessToken { get; set; }
 
         public static Result Fail(string error)
         {
@@ -84,16 +80,8 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             Debug.Log("FB: login with " + string.Join(",", permissions ?? new string[0]));
-            Result result;
-            if (FacebookGraph.RefuseLogin)
-            {
-                result = Result.Fail("Login cancelled");
-            }
-            else
-            {
-                AccessToken.CurrentAccessToken = new AccessToken(FacebookGraph.UserId);
-                result = new Result { RawResult = "{\"user_id\":\"" + FacebookGraph.UserId + "\"}", AccessToken = AccessToken.CurrentAccessToken };
-            }
+            AccessToken.CurrentAccessToken = new AccessToken(FacebookGraph.UserId);
+            Result result = new Result { RawResult = "{\"user_id\":\"" + FacebookGraph.UserId + "\"}" };
 
             if (callback != null)
             {
@@ -127,8 +115,7 @@ namespace Facebook.Unity
                     FacebookGraph.SentRequests.Add(new FacebookGraph.Request { id = FacebookGraph.NewId(), fromId = FacebookGraph.UserId, fromName = FacebookGraph.UserName, toId = id, data = data, message = message });
                 }
 
-                result = new Result { RawResult = "{\"to\":\"" + string.Join(",", ids) + "\"}", To = ids };
-                result.ResultDictionary["to"] = ids;
+                result = new Result { RawResult = "{\"to\":\"" + string.Join(",", ids) + "\"}" };
             }
 
             if (callback != null)
@@ -155,7 +142,6 @@ namespace Facebook.Unity
 
         public static string UserId = "me";
         public static string UserName = "Player";
-        public static bool RefuseLogin;
         public static readonly Dictionary<string, string> Friends = new Dictionary<string, string>();
         public static readonly List<Request> Requests = new List<Request>();
         public static readonly List<Request> SentRequests = new List<Request>();
@@ -189,7 +175,6 @@ namespace Facebook.Unity
         public static void Reset()
         {
             AccessToken.CurrentAccessToken = null;
-            RefuseLogin = false;
             Friends.Clear();
             Requests.Clear();
             SentRequests.Clear();

@@ -62,7 +62,6 @@ namespace Sony
     /// </summary>
     public class DeeplinkPurchasing : MonoBehaviour
     {
-        public static readonly List<string> Fulfilled = new List<string>();
         static bool s_answerPaid;
 
         public static void AnswerPaidForTest(bool paid)
@@ -80,7 +79,7 @@ namespace Sony
 
             if (s_answerPaid)
             {
-                callback(true, () => Fulfilled.Add(productId));
+                callback(true, () => Debug.Log("Purchase fulfilled " + productId));
             }
             else
             {

@@ -12,26 +12,22 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        private Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name };
+            return new Sprite { texture = texture, name = texture == null ? "" : texture.name };
         }
     }
 
     public class Renderer : Component
     {
         public string sortingLayerName { get; set; } = "Default";
-        public bool enabled { get; set; } = true;
     }
 
     public sealed class SpriteRenderer : Renderer

@@ -17,7 +17,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_owner = this, m_root = routine };
+            var co = new Coroutine { m_owner = this };
             co.m_stack.Push(routine);
             m_coroutines.Add(co);
             co.Step();
@@ -37,7 +37,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal List<Coroutine> m_waiters = new List<Coroutine>();
         internal bool m_done;
@@ -108,18 +107,10 @@ namespace UnityEngine
         public override bool keepWaiting => m_predicate();
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => !m_predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private readonly int m_frame = Time.frameCount;
         public bool isDone => Time.frameCount > m_frame;
-        public float progress => isDone ? 1f : 0.9f;
     }
 
     public class ResourceRequest : AsyncOperation

@@ -65,14 +65,6 @@ namespace UnityEngine
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject src = original as GameObject ?? (original as Component)?.m_gameObject;
-            if (ReferenceEquals(src, null))
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                map[original] = copy;
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             var created = new List<Component>();
             var sources = new List<Component>();
             var root = CloneGo(src, map, sources, created);

@@ -32,9 +32,9 @@ namespace UnityEngine
             }
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string name = Path.GetFileName(path);
-            if (File.Exists(file + ".json") || File.Exists(file + ".txt"))
+            if (File.Exists(file + ".json"))
             {
-                string text = File.ReadAllText(File.Exists(file + ".json") ? file + ".json" : file + ".txt");
+                string text = File.ReadAllText(file + ".json");
                 if (type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(text) { name = name };
                 if (!typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract) return null;
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -62,15 +62,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Created(so);
-            return so;
-        }
-
         internal static void Created(ScriptableObject so)
         {
             EngineHost.Send(so, "Awake");
@@ -81,10 +72,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private string m_text;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { m_text = text; }
         public string text => m_text;
-        public override string ToString() => m_text;
     }
 
     public static class JsonUtility

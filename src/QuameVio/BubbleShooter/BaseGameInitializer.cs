@@ -7,29 +7,24 @@ namespace QuameVio.BubbleShooter
     /// </summary>
     public static class BaseGameInitializer
     {
-        private static readonly Dictionary<string, bool> s_configuration = new Dictionary<string, bool>();
+        private static readonly Dictionary<string, bool> configuration = new Dictionary<string, bool>();
 
         public static int LevelNumber { get; private set; }
 
         public static void StartLevel(int levelNumber, params string[] enabledKeys)
         {
             LevelNumber = levelNumber;
-            s_configuration.Clear();
+            configuration.Clear();
             foreach (var key in enabledKeys)
             {
-                s_configuration[key] = true;
+                configuration[key] = true;
             }
-        }
-
-        public static void SetLevelConfiguration(string key, bool value)
-        {
-            s_configuration[key] = value;
         }
 
         public static bool GetLevelConfiguration(string key, bool defaultValue)
         {
             bool value;
-            return s_configuration.TryGetValue(key, out value) ? value : defaultValue;
+            return configuration.TryGetValue(key, out value) ? value : defaultValue;
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using QuameVio.Popups;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,21 +5,12 @@ using UnityEngine.UI;
 namespace QuameVio.BubbleShooter
 {
     /// <summary>
-    /// A confirm popup with a cancel button. A click raises CancelEvent when someone listens,
-    /// otherwise the popup service closes the popup.
+    /// A confirm popup with a cancel button. A click closes the popup.
     /// </summary>
     public class ConfirmCancelPopup : ConfirmPopup
     {
         [SerializeField]
         private Button m_cancelButton;
-
-        public event Action CancelEvent;
-
-        public override void ClearListeners()
-        {
-            CancelEvent = null;
-            base.ClearListeners();
-        }
 
         protected override void OnEnable()
         {
@@ -42,14 +32,7 @@ namespace QuameVio.BubbleShooter
 
         protected void OnCancelClicked()
         {
-            if (CancelEvent != null)
-            {
-                CancelEvent();
-            }
-            else
-            {
-                NewPopupService.Instance.ClosePopup(this);
-            }
+            NewPopupService.Instance.ClosePopup(this);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using QuameVio.Popups;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,21 +5,12 @@ using UnityEngine.UI;
 namespace QuameVio.BubbleShooter
 {
     /// <summary>
-    /// A close popup with a confirm button. A click raises ConfirmEvent when someone listens,
-    /// otherwise the popup service closes the popup.
+    /// A close popup with a confirm button. A click closes the popup.
     /// </summary>
     public class ConfirmPopup : ClosePopup
     {
         [SerializeField]
         private Button m_confirmButton;
-
-        public event Action ConfirmEvent;
-
-        public override void ClearListeners()
-        {
-            ConfirmEvent = null;
-            base.ClearListeners();
-        }
 
         protected override void OnEnable()
         {
@@ -42,14 +32,7 @@ namespace QuameVio.BubbleShooter
 
         protected void OnConfirmClicked()
         {
-            if (ConfirmEvent != null)
-            {
-                ConfirmEvent();
-            }
-            else
-            {
-                NewPopupService.Instance.ClosePopup(this);
-            }
+            NewPopupService.Instance.ClosePopup(this);
         }
     }
 }

@@ -25,11 +25,11 @@ namespace QuameVio.ExampleProject
     /// </summary>
     public class HeartService : IHeartService
     {
-        static HeartService s_instance;
+        static HeartService instance;
 
         public static HeartService Instance
         {
-            get { return s_instance ?? (s_instance = new HeartService()); }
+            get { return instance ?? (instance = new HeartService()); }
         }
 
         static DateTime Now

@@ -102,7 +102,6 @@ namespace QuameVio.Lannodex
         public void HandleGameplayRequested()
         {
             BaseGameInitializer.StartLevel(HudPopups.NextLevelNumber);
-            BaseGameInitializer.SetLevelConfiguration("isMiniMapLevel", false);
             SceneManager.LoadScene("LannodexGameplay");
         }
 
@@ -141,14 +140,14 @@ namespace QuameVio.Lannodex
         }
 
         // endsDeeplinkWait: closing it ends the wait of a deeplink that opened it.
-        public static ClosePopup Open(string popupName, string message, bool endsDeeplinkWait = false)
+        public static void Open(string popupName, string message, bool endsDeeplinkWait = false)
         {
             var service = NewPopupService.Instance;
             var popup = service.GetPopup<ClosePopup>(popupName);
             if (popup == null)
             {
                 LogIt.Error("HudPopups", "No popup named " + popupName);
-                return null;
+                return;
             }
 
             if (endsDeeplinkWait && !service.OpenPopups.Contains(popup))
@@ -164,8 +163,6 @@ namespace QuameVio.Lannodex
                     text.text = message;
                 }
             }
-
-            return popup;
         }
 
         // The close button runs onClosed, then closes the popup.

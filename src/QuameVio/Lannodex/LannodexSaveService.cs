@@ -15,7 +15,7 @@ namespace QuameVio.Lannodex
     {
         private const string SaveFilename = "save.json";
 
-        private static LannodexSaveService s_instance;
+        private static LannodexSaveService instance;
 
         public string userId;
         public LannodexPlayerData playerData;
@@ -28,11 +28,11 @@ namespace QuameVio.Lannodex
             get
             {
                 string dataPath = Application.persistentDataPath;
-                if (s_instance == null || s_instance.m_dataPath != dataPath)
+                if (instance == null || instance.m_dataPath != dataPath)
                 {
-                    s_instance = Load(dataPath);
+                    instance = Load(dataPath);
                 }
-                return s_instance;
+                return instance;
             }
         }
 

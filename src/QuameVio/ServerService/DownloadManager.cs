@@ -10,17 +10,17 @@ namespace QuameVio.ServerService
     {
         private const string DownloadsFolder = "downloads";
 
-        private static DownloadManager s_instance;
+        private static DownloadManager instance;
 
         public static DownloadManager Instance
         {
             get
             {
-                if (s_instance == null)
+                if (instance == null)
                 {
-                    s_instance = new DownloadManager();
+                    instance = new DownloadManager();
                 }
-                return s_instance;
+                return instance;
             }
         }
 

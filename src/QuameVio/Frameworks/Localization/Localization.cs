@@ -12,7 +12,7 @@ namespace QuameVio.Frameworks.Localization
     {
         private const string TablePath = "Localization/en";
 
-        private static Dictionary<string, string> s_texts;
+        private static Dictionary<string, string> texts;
 
         public static string GetText(string key)
         {
@@ -33,7 +33,7 @@ namespace QuameVio.Frameworks.Localization
 
         private static Dictionary<string, string> GetTexts()
         {
-            if (s_texts == null)
+            if (texts == null)
             {
                 TextAsset table = Resources.Load<TextAsset>(TablePath);
                 if (table == null)
@@ -41,9 +41,9 @@ namespace QuameVio.Frameworks.Localization
                     LogIt.Error("Localization", "Unable to load " + TablePath + " from Resources.");
                     return null;
                 }
-                s_texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(table.text);
+                texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(table.text);
             }
-            return s_texts;
+            return texts;
         }
     }
 }
