@@ -176,7 +176,7 @@ namespace Player
             var challengeObject = Go("HeftysChallengeObject", mission.transform);
             Set(mission, "m_heftysChallengeObject", challengeObject);
             Set(mission, "m_heftysPlayButton", Button("HeftysPlayButton", challengeObject.transform));
-            Set(mission, "m_heftysChallengeTimer", Label("HeftysChallengeTimer", challengeObject.transform));
+            Set(mission, "m_heftysChallengeTimer", Label("HeftysChallengeTimer", mission.transform));
             Set(mission, "m_missionComingSoonObject", Go("MissionComingSoonObject", mission.transform));
         }
 

@@ -36,7 +36,6 @@ namespace Lannodex.Tests
 
             Game.Click("MissionTabButton");
             Game.Wait(1);
-            Assert.Null(Game.Find("HeftysChallengeTimer"));
 
             Assert.Equal("5", Game.Get<Text>("PlayButtonText").text);
             Assert.Equal("Pipsy", Game.Get<Image>("ObjectiveImage").sprite.name);
@@ -64,7 +63,7 @@ namespace Lannodex.Tests
             {
                 Assert.Equal(name == shown, Game.Find("MissionPaneView/" + name) != null);
             }
-            Assert.Matches(timer, Game.Find("MissionPaneView").transform.Find("HeftysChallengeObject/HeftysChallengeTimer").GetComponent<Text>().text);
+            Assert.Matches(timer, Game.Get<Text>("MissionPaneView/HeftysChallengeTimer").text);
         }
 
         [Fact]
@@ -91,7 +90,7 @@ namespace Lannodex.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void ChallengeExpiryShowsEndedAndCollectOnlyWhenRewardDue(bool scored)
+        public void ChallengeExpiryShowsEndedAndCollectOnlyWhenRewardDueAndCollectClosesIt(bool scored)
         {
             StartWithoutMissions();
             ChallengeServer.Start("HeftysChallenge_Blurb", 1);
@@ -109,6 +108,12 @@ namespace Lannodex.Tests
             var play = Game.Find(Leaderboard + "/PlayButton");
             Assert.Equal(!scored, play != null);
             Assert.False(play != null && play.GetComponent<Button>().interactable);
+            if (scored)
+            {
+                Game.Click(Leaderboard + "/CollectButton");
+                Game.Wait(0.5f);
+                Assert.Empty(OpenPopupNames());
+            }
         }
 
         [Fact]

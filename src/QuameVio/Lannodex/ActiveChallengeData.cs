@@ -45,7 +45,7 @@ namespace QuameVio.Lannodex
     public static class ChallengeManager
     {
         /// <summary>
-        /// True once the challenge has ended, the player had a score in it and has not collected.
+        /// True once the challenge has ended and the player has a score in it.
         /// </summary>
         public static bool ShouldRewardPlayerIfChallengeComplete()
         {

@@ -20,7 +20,15 @@ namespace QuameVio.Lannodex
             popup.InitPopup(data, LannodexSaveService.Instance.userId, false);
             popup.PlayButtonClickedEvent -= HandlePlayButtonClicked;
             popup.PlayButtonClickedEvent += HandlePlayButtonClicked;
+            popup.CollectButtonClickedEvent -= HandleCollectButtonClicked;
+            popup.CollectButtonClickedEvent += HandleCollectButtonClicked;
             QuameVio.Popups.NewPopupService.Instance.OpenPopup(popup);
+        }
+
+        private void HandleCollectButtonClicked()
+        {
+            QuameVio.Popups.NewPopupService.Instance.ClosePopup(
+                QuameVio.Popups.NewPopupService.Instance.GetPopup<HeftysChallengeLeaderboardPopup>("HeftysChallengeLeaderboardPopup"));
         }
 
         private void HandlePlayButtonClicked()
