@@ -88,9 +88,10 @@ namespace Lannodex.Tests
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void ChallengeExpiryShowsEndedAndCollectOnlyWhenRewardDueAndCollectClosesIt(bool scored)
+        [InlineData(false, false)]
+        [InlineData(true, false)]
+        [InlineData(true, true)]
+        public void ChallengeExpiryShowsEndedAndCollectOnlyWhenRewardDueAndCollectClosesIt(bool scored, bool endedBeforePlay)
         {
             StartWithoutMissions();
             ChallengeServer.Start("HeftysChallenge_Blurb", 1);
@@ -98,7 +99,13 @@ namespace Lannodex.Tests
             {
                 ChallengeServer.AddScore(LannodexSaveService.Instance.userId, "Me", 50);
             }
-            OpenLeaderboard(false);
+            Game.Click("MissionTabButton");
+            Game.Wait(1);
+            if (endedBeforePlay)
+            {
+                ChallengeServer.End();
+            }
+            Game.Click("HeftysPlayButton");
 
             Game.Wait(61);
 

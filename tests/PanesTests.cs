@@ -61,6 +61,18 @@ namespace Lannodex.Tests
                 Game.Wait(1);
                 Assert.Null(Game.Find(panes[i]));
             }
+
+            // A tab clicked while the pane closes, another or the same, opens it again and stays shown.
+            Game.Click("LannodexTabButton");
+            foreach (string tab in new[] { "LocationsTabButton", "LocationsTabButton" })
+            {
+                Game.Click("CloseButton");
+                Game.Wait(1);
+                Game.Click(tab);
+                Game.Wait(3);
+                Assert.True(slide.GetBool("SlideIn"));
+                Assert.Equal(new[] { "LocationsPaneView" }, panes.Where(p => Game.Find(p) != null));
+            }
         }
 
         [Theory]

@@ -124,6 +124,7 @@ namespace Lannodex.Tests
             Run("friend f1 Ann RequestLife", "friend f2 Bo SentLife", "deeplink heartReceived", "click AcceptButton");
             Assert.Equal(new[] { "f1:SentLife" }, Sent());
             Assert.Equal(new[] { Gave("Bo") }, Mails());
+            Assert.Equal(new[] { "f2" }, FacebookGraph.Requests.Select(r => r.fromId));
 
             Run("click SendAllButton");
             Assert.Equal(new[] { "f1:SentLife", "f1:SentLife", "f2:SentLife" }, Sent());

@@ -149,7 +149,7 @@ namespace Sony
             else if (link.Contains("grantCoins-"))
             { //[amount]-[url]
                 link = link.Replace("grantCoins-", string.Empty);
-                string[] split = link.Split('-');
+                string[] split = link.Split(new[] { '-' }, 2);
                 int amount = 0;
 
                 if (Int32.TryParse(split[0], out amount))
@@ -179,7 +179,7 @@ namespace Sony
             else if (link.Contains("grantBooster-"))
             { //[booster]-[amount]-[url]
                 link = link.Replace("grantBooster-", string.Empty);
-                string[] split = link.Split('-');
+                string[] split = link.Split(new[] { '-' }, 3);
 
                 BoosterType booster;
 
@@ -203,9 +203,10 @@ namespace Sony
 
                 int amount = 1;
 
-                if (Int32.TryParse(split[1], out amount) == false)
+                if (split.Length < 2 || Int32.TryParse(split[1], out amount) == false)
                 {
                     SonyLog.Warning(instance, "Cannot parse IAM reward amount.");
+                    amount = 1;
                 }
 
                 if (SceneManager.GetActiveScene().name == "Collection")

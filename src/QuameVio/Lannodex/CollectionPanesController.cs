@@ -60,6 +60,7 @@ namespace QuameVio.Lannodex
         /// </summary>
         private Tabs m_lastOpenedTab = Tabs.NONE;
         private bool m_isPaneOpen;
+        private Coroutine m_waitForPaneCloseRoutine;
 
         [SerializeField]
         private CollectionHudManager m_collectionHudManager;
@@ -222,11 +223,16 @@ namespace QuameVio.Lannodex
         }
 
         /// <summary>
-        /// Sets only the animator flag and the open state. The tab content is shown separately by
+        /// Sets only the animator flag and the open state, and stops a pending WaitForPaneClose so
+        /// it can't hide the content shown next. The tab content is shown separately by
         /// SwitchOrOpenPane.
         /// </summary>
         private void OpenPane()
         {
+            if (m_waitForPaneCloseRoutine != null)
+            {
+                StopCoroutine(m_waitForPaneCloseRoutine);
+            }
             m_paneAnimator.SetBool(PANESLIDINGKEY, true);
             m_isPaneOpen = true;
         }
@@ -239,7 +245,7 @@ namespace QuameVio.Lannodex
         {
             m_paneAnimator.SetBool(PANESLIDINGKEY, false);
             m_isPaneOpen = false;
-            StartCoroutine(WaitForPaneClose());
+            m_waitForPaneCloseRoutine = StartCoroutine(WaitForPaneClose());
         }
 
         /// <summary>
@@ -277,11 +283,12 @@ namespace QuameVio.Lannodex
 
         /// <summary>
         /// Clicking the tab that is already open closes the pane, which works as a toggle. Any
-        /// other tab opens the pane if needed and replaces the visible content.
+        /// other tab, or the last one while the pane is closing, opens the pane if needed and
+        /// replaces the visible content.
         /// </summary>
         void SwitchOrOpenPane(Tabs tab)
         {
-            if (m_lastOpenedTab == tab)
+            if (m_lastOpenedTab == tab && m_isPaneOpen)
             {
                 ClosePane();
                 return;

@@ -82,6 +82,7 @@ namespace QuameVio.Lannodex
         {
             if (m_infoButton)
             {
+                m_infoButton.onClick.RemoveListener(ViewModel.InfoButtonClicked);
                 m_infoButton.onClick.AddListener(ViewModel.InfoButtonClicked);
             }
             m_decorationsPaneCG.alpha = 1;
@@ -227,6 +228,8 @@ namespace QuameVio.Lannodex
 
         protected override void RefreshView()
         {
+            // A refresh before HidePane replaces the routine still filling the items.
+            StopAllCoroutines();
             this.StartCoroutine(SetDisplayRoutine());
         }
 

@@ -52,11 +52,6 @@ namespace QuameVio.Lannodex
             m_activeChallengeData     = data;
             m_isVictoryFlow           = isVictoryPopup;
             currentPlayerId           = currentUserId;
-            if (m_activeChallengeData == null)
-            {
-                HandleChallengeExpired();
-            }
-
             // Timing and objective come from static ActiveChallengeData members, not the instance
             // passed in.
             if (ActiveChallengeData.challengeData != null)
@@ -94,6 +89,12 @@ namespace QuameVio.Lannodex
                 // Outside the victory flow Play is the only action; Home and Collect are hidden.
                 m_collectButton.gameObject.SetActive(false);
                 m_homeButton.gameObject.SetActive(false);
+            }
+
+            // Last, so the buttons and objective set above don't undo what expiry shows.
+            if (m_activeChallengeData == null)
+            {
+                HandleChallengeExpired();
             }
         }
 

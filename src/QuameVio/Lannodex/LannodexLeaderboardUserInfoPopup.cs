@@ -119,9 +119,9 @@ namespace QuameVio.Lannodex
 
         private void HandlePictureCallback(string s, Texture2D image)
         {
-            // A null texture leaves the current sprite in place; the pivot of 0.5, 0.5 centres the
-            // sprite on the full texture rect.
-            if (image != null)
+            // A null texture, or one for a player this popup no longer shows, leaves the current
+            // sprite in place; the pivot of 0.5, 0.5 centres the sprite on the full texture rect.
+            if (image != null && s == PlayerData.FacebookId)
             {
                 m_userFBSprite.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
             }

@@ -77,6 +77,7 @@ namespace QuameVio.Lannodex
 		{
 			if (m_infoButton)
 			{
+				m_infoButton.onClick.RemoveListener(ViewModel.InfoButtonClicked);
 				m_infoButton.onClick.AddListener(ViewModel.InfoButtonClicked);
 			}
 
@@ -273,6 +274,8 @@ namespace QuameVio.Lannodex
 
 		protected override void RefreshView()
 		{
+			// A refresh before HidePane replaces the routine still filling the items.
+			StopAllCoroutines();
 			StartCoroutine(SetDisplayRoutine());
 		}
 

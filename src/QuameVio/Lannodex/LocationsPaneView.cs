@@ -46,10 +46,10 @@ namespace QuameVio.Lannodex
 			int childCount = m_listItemParent.transform.childCount;
 			for (int i = 0; i < childCount; i++)
 			{
-				// Children are destroyed while the cached views stay in LocationItemViews, so the
-				// cache holds destroyed objects after hiding.
 				Object.Destroy(m_listItemParent.transform.GetChild(i).gameObject);
 			}
+			// The cached views are destroyed with the children, so a later refresh builds new ones.
+			base.ViewModel.LocationItemViews.Clear();
 			if ((bool)m_ftueButton)
 			{
 				m_ftueButton.onClick.RemoveListener(HandleFtueButtonClicked);
@@ -72,6 +72,7 @@ namespace QuameVio.Lannodex
 			m_ftueScreenLocation.SetActive(base.ViewModel.ShouldShowFTUELocation);
 			if ((bool)m_ftueButton)
 			{
+				m_ftueButton.onClick.RemoveListener(HandleFtueButtonClicked);
 				m_ftueButton.onClick.AddListener(HandleFtueButtonClicked);
 			}
 		}
@@ -92,9 +93,7 @@ namespace QuameVio.Lannodex
 				}
 				LocationItemViewModel locationItemViewModel = new LocationItemViewModel(locations[i], base.ViewModel.CollectionFSM, false);
 				instance.ViewModel = locationItemViewModel;
-				// Add throws on an Id that is already in the dictionary, so a second refresh
-				// without clearing it fails here.
-				base.ViewModel.LocationItemViewModels.Add(text, locationItemViewModel);
+				base.ViewModel.LocationItemViewModels[text] = locationItemViewModel;
 				if (!locationItemViewModel.IsLocationSeen && !locationItemViewModel.LocationIsLocked)
 				{
 					shouldBadge = true;

@@ -132,7 +132,7 @@ namespace QuameVio.Lannodex
                 LogIt.Error(this, "null or empty fbUserId");
             }
 
-            if (fbProfilePic == null)
+            if (fbProfilePic == null && this.friendUserId == fbUserId)
             {
                 LogIt.Error(this, "null fbProfilePic");
                 this.profilePic = null;
@@ -153,7 +153,7 @@ namespace QuameVio.Lannodex
             }
 
             var newRect = new Rect(0, 0, fbProfilePic.width, fbProfilePic.height);
-            this.profilePic = Sprite.Create(fbProfilePic, newRect, newRect.center);
+            this.profilePic = Sprite.Create(fbProfilePic, newRect, new Vector2(0.5f, 0.5f));
         }
     }
 }

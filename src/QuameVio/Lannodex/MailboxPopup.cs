@@ -384,6 +384,7 @@ namespace QuameVio.Lannodex
                         List<string> heartSenders = new List<string>();
                         heartSenders.Add(m_mailDatas[i].friendUserId);
                         FbService.instance.SendHeartsToListOfFriends(heartSenders, HandleHeartsSendToFriends);
+                        FbService.instance.DeleteMessageId(mailId, HandleDeleteMessageCallback);
                         // Removing while looping is safe only because the method returns right
                         // after redrawing.
                         m_mailDatas.RemoveAt(i);
@@ -596,7 +597,7 @@ namespace QuameVio.Lannodex
                     if (newProfilePic == null)
                     {
                         var newRect = new Rect(0f, 0f, fbProfilePic.width, fbProfilePic.height);
-                        newProfilePic = Sprite.Create(fbProfilePic, newRect, newRect.center);
+                        newProfilePic = Sprite.Create(fbProfilePic, newRect, new Vector2(0.5f, 0.5f));
                     }
 
                     m_mailItems[i].profilePic = newProfilePic;
