@@ -132,17 +132,17 @@ namespace QuameVio.Lannodex
                 LogIt.Error(this, "null or empty fbUserId");
             }
 
-            if (fbProfilePic == null && this.friendUserId == fbUserId)
+            // Answers can arrive after this item was refilled for another friend, so an answer for a
+            // different user id, with or without a picture, is ignored.
+            if (this.friendUserId != fbUserId)
             {
-                LogIt.Error(this, "null fbProfilePic");
-                this.profilePic = null;
                 return;
             }
 
-            // Answers can arrive after this item was refilled for another friend, so a picture for
-            // a different user id is ignored.
-            if (this.friendUserId != fbUserId)
+            if (fbProfilePic == null)
             {
+                LogIt.Error(this, "null fbProfilePic");
+                this.profilePic = null;
                 return;
             }
 
