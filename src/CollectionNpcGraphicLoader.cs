@@ -12,7 +12,7 @@ public class CollectionNpcGraphicLoader
     /// <summary>
     /// Shared by all loader instances and kept for the life of the app once loaded.
     /// </summary>
-    private static CollectionNpcGraphicDatabase _graphicDatabaseDatabase;
+    private static CollectionNpcGraphicDatabase _graphicDatabase;
     private const string graphicDatabaseResourcePath = "CollectionAnims/CollectionNpcGraphicDatabase";
     /// <summary>
     /// Non-null only while a database load is running; it tells other coroutines to wait instead of
@@ -100,14 +100,14 @@ public class CollectionNpcGraphicLoader
         bool reportedTimeout = false;
 
         // Only the first caller starts the load; others skip straight to the wait loop.
-        if (_graphicDatabaseDatabase == null && loadingGraphicDatabaseRequest == null)
+        if (_graphicDatabase == null && loadingGraphicDatabaseRequest == null)
         {
             yield return coroutineRunner.StartCoroutine(LoadGraphicDatabaseRoutine());
         }
         
-        // If the Resources asset is missing, _graphicDatabaseDatabase stays null and this loop
+        // If the Resources asset is missing, _graphicDatabase stays null and this loop
         // never ends, so the callback never fires.
-        while(_graphicDatabaseDatabase == null)
+        while(_graphicDatabase == null)
         {
             if(reportedTimeout == false)
             {
@@ -122,13 +122,13 @@ public class CollectionNpcGraphicLoader
         }
 
         // After the loop above this is always false; it is only a guard.
-        if(_graphicDatabaseDatabase == null)
+        if(_graphicDatabase == null)
         {
             LogIt.Error("CollectionNpcGraphicLoader", "Failed to load animDatabase");
             loadedCallback.Invoke(null);
             yield break;
         }
-        CollectionNpcGraphicData? graphicData = _graphicDatabaseDatabase.GetGraphicData(npcId);
+        CollectionNpcGraphicData? graphicData = _graphicDatabase.GetGraphicData(npcId);
         if(graphicData == null)
         {
             LogIt.Error("CollectionNpcGraphicLoader", "Could not find npcAnimData for " + npcId);
@@ -186,14 +186,14 @@ public class CollectionNpcGraphicLoader
     private IEnumerator LoadGraphicDatabaseRoutine()
     {
         // Another one loaded it already
-        if (_graphicDatabaseDatabase != null)
+        if (_graphicDatabase != null)
         {
             yield break;
         }
         // Another one has already requested it
         if (loadingGraphicDatabaseRequest != null)
         {
-            while (_graphicDatabaseDatabase == null)
+            while (_graphicDatabase == null)
             {
                 yield return null;
             }
@@ -204,7 +204,7 @@ public class CollectionNpcGraphicLoader
         yield return loadingGraphicDatabaseRequest;
         // A failed or mistyped load leaves this null while the request is cleared, so waiters keep
         // polling.
-        _graphicDatabaseDatabase = loadingGraphicDatabaseRequest.asset as CollectionNpcGraphicDatabase;
+        _graphicDatabase = loadingGraphicDatabaseRequest.asset as CollectionNpcGraphicDatabase;
         // Cleared so a later call can retry when the load returned nothing.
         loadingGraphicDatabaseRequest = null;
         yield break;

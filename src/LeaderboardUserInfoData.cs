@@ -80,8 +80,8 @@ public struct LeaderboardUserInfoData
 	public static bool PrefSetForSceneChange()
 	{
 		// Only the exact value 1 counts as set; any other stored number reads as false.
-		int @int = PlayerPrefs.GetInt("CollectionOpenLoaderboardsPref", 0);
-		if (@int == 1)
+		int prefValue = PlayerPrefs.GetInt("CollectionOpenLoaderboardsPref", 0);
+		if (prefValue == 1)
 		{
 			return true;
 		}

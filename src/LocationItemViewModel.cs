@@ -16,7 +16,7 @@ public class LocationItemViewModel : BaseViewModel, ILocationItemViewModel, IVie
 
 	private bool m_isCurrentLocation;
 
-	private string m_thumbnailFailename;
+	private string m_thumbnailFilename;
 
 	private int m_unlockLevelNumber;
 
@@ -69,11 +69,11 @@ public class LocationItemViewModel : BaseViewModel, ILocationItemViewModel, IVie
 	{
 		get
 		{
-			return m_thumbnailFailename;
+			return m_thumbnailFilename;
 		}
 		private set
 		{
-			SetProperty(ref m_thumbnailFailename, value, "ThumbnailFilename");
+			SetProperty(ref m_thumbnailFilename, value, "ThumbnailFilename");
 		}
 	}
 

@@ -30,7 +30,7 @@ namespace Lannodex.Tests
         static void ResetLocationDatabase()
         {
             EngineHost.Reset();
-            typeof(CollectionLocationDatabase).GetField("MInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(CollectionLocationDatabase).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         static void OpenLocations()

@@ -466,13 +466,13 @@ namespace QuameVio.Lannodex
                     ? null
                     : m_collectionHudManager.MissionServiceRef.GetCurrentMissionInfo();
 
-                var heftysMissionInfo = LannodexSaveService.Instance.playerData.highestLevelCompletedIndex + 2;
+                var levelToBePlayed = LannodexSaveService.Instance.playerData.highestLevelCompletedIndex + 2;
                 
                 var viewModel = new MissionPaneViewModel(
                     m_collectionHudManager.IconDB,
                     m_collectionHudManager.MivilinDB,
                     currentMissionInfo,
-                    heftysMissionInfo,
+                    levelToBePlayed,
                     MissionPaneViewModelOnMissionPlayButtonClick,
                     MissionPaneViewModelOnHeftysPlayButtonClick
                 );
@@ -549,19 +549,19 @@ namespace QuameVio.Lannodex
 
             yield return animRequest;
 
-            CollectNpcAnimController m_mivilinAnim = animRequest.anim;
-            if (m_mivilinAnim == null)
+            CollectNpcAnimController mivilinAnim = animRequest.anim;
+            if (mivilinAnim == null)
             {
                 LogIt.Error(this, "error getting anim instance");
                 yield break;
             }
 
-            m_mivilinAnim.transform.localScale = Vector3.one * 0.25f;
-            m_mivilinAnim.transform.position = Vector3.zero;
+            mivilinAnim.transform.localScale = Vector3.one * 0.25f;
+            mivilinAnim.transform.position = Vector3.zero;
 
-            m_mivilinAnim.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
+            mivilinAnim.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
 
-            m_mivilinAnim.gameObject.SetLayerForChildren(gameObject.layer, false);
+            mivilinAnim.gameObject.SetLayerForChildren(gameObject.layer, false);
 
             var originalParent = m_collectionHudManager.MivilinPlacematPositionTransform.parent;
             // Reparents the marker under the placemat so that its localPosition, which is saved
@@ -571,12 +571,12 @@ namespace QuameVio.Lannodex
 
             float elapsedTime = 0;
             float totalTime = TWEENTIME;
-            Vector3 startPosition = m_mivilinAnim.transform.position;
+            Vector3 startPosition = mivilinAnim.transform.position;
             Vector3 animOffset = Vector3.zero;
             Vector3 endPosition = m_collectionHudManager.MivilinPlacematPositionTransform.position;
             endPosition.z = startPosition.z;
 
-            Vector3 startScale = m_mivilinAnim.transform.localScale;
+            Vector3 startScale = mivilinAnim.transform.localScale;
             // Scale curve with startScale 0.25: it grows to 0.25 × 1.57 ≈ 0.39 over the first
             // third of TWEENTIME, about 0.42s, then shrinks to 0.25 × 0.57 ≈ 0.14 over the
             // remaining two thirds.
@@ -591,34 +591,34 @@ namespace QuameVio.Lannodex
                 {
                     float early = 0.33333334f * totalTime;
                     float n = Interpolate.EaseOutQuad(0f, 1, elapsedTime, early);
-                    m_mivilinAnim.transform.localScale = Vector3.Lerp(startScale, maxScale, n);
+                    mivilinAnim.transform.localScale = Vector3.Lerp(startScale, maxScale, n);
                 }
                 else
                 {
-                    float early = 0.6666667f * totalTime;
+                    float late = 0.6666667f * totalTime;
                     float elapsed = elapsedTime - (0.33333334f * totalTime);
-                    float n = Interpolate.EaseInQuad(0f, 1, elapsed, early);
-                    m_mivilinAnim.transform.localScale = Vector3.Lerp(maxScale, targetScale, n);
+                    float n = Interpolate.EaseInQuad(0f, 1, elapsed, late);
+                    mivilinAnim.transform.localScale = Vector3.Lerp(maxScale, targetScale, n);
                 }
 
                 float t = Interpolate.Linear(0f, 1, elapsedTime, totalTime);
                 var updatedPosition = Vector3.Lerp(startPosition, endPosition, t) + animOffset;
-                m_mivilinAnim.transform.position = updatedPosition;
+                mivilinAnim.transform.position = updatedPosition;
 
                 elapsedTime += Time.deltaTime;
                 yield return null;
             }
 
-            m_mivilinAnim.transform.position = endPosition + animOffset;
-            m_mivilinAnim.SetSortingLayer("Default");
+            mivilinAnim.transform.position = endPosition + animOffset;
+            mivilinAnim.SetSortingLayer("Default");
 
             // Waits two frames before destroying the flying copy and adding the placemat NPC.
             yield return null;
             yield return null;
 
-            m_mivilinAnim.transform.SetParent(m_collectionHudManager.PlacematPresenterRef.transform, true);
-            Destroy(m_mivilinAnim.gameObject);
-            m_mivilinAnim = null;
+            mivilinAnim.transform.SetParent(m_collectionHudManager.PlacematPresenterRef.transform, true);
+            Destroy(mivilinAnim.gameObject);
+            mivilinAnim = null;
 
             m_collectionHudManager.PlacematPresenterRef.SetNpcLocationInData(npcId,
                 m_collectionHudManager.PlacematPresenterRef.CurrentLocationId,

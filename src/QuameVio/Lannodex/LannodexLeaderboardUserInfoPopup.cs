@@ -117,11 +117,11 @@ namespace QuameVio.Lannodex
             m_openCollectionFriendsEvent(PlayerData);
         }
 
-        private void HandlePictureCallback(string s, Texture2D image)
+        private void HandlePictureCallback(string userId, Texture2D image)
         {
             // A null texture, or one for a player this popup no longer shows, leaves the current
             // sprite in place; the pivot of 0.5, 0.5 centres the sprite on the full texture rect.
-            if (image != null && s == PlayerData.FacebookId)
+            if (image != null && userId == PlayerData.FacebookId)
             {
                 m_userFBSprite.sprite = Sprite.Create(image, new Rect(0, 0, image.width, image.height), new Vector2(0.5f, 0.5f));
             }

@@ -106,9 +106,9 @@ namespace QuameVio.Lannodex
 
 					// InitItem has dropped the handlers of an earlier refresh, so the item holds
 					// this one only.
-					System.Action<InventoryMivilinItem> npcPlaceAction = delegate(InventoryMivilinItem npcId)
+					System.Action<InventoryMivilinItem> npcPlaceAction = delegate(InventoryMivilinItem npcItem)
 					{
-						ViewModel.PlaceMivilin(npcId);
+						ViewModel.PlaceMivilin(npcItem);
 					};
 
 					tempItem.PlaceClickedEvent -= npcPlaceAction;
@@ -170,9 +170,9 @@ namespace QuameVio.Lannodex
 					tempItem.transform.localPosition = Vector3.zero;
 					tempItem.InitItem(ViewModel.OrderedEventLannodexList[i]);
 
-					System.Action<InventoryMivilinItem> npcPlaceAction = delegate(InventoryMivilinItem npcId)
+					System.Action<InventoryMivilinItem> npcPlaceAction = delegate(InventoryMivilinItem npcItem)
 					{
-						ViewModel.PlaceMivilin(npcId);
+						ViewModel.PlaceMivilin(npcItem);
 					};
 
 					tempItem.PlaceClickedEvent -= npcPlaceAction;

@@ -49,10 +49,10 @@ namespace QuameVio.Lannodex
 			// Lock checks use the next level to be played, e.g. highest completed index 4 gives
 			// level 5.
 			int levelNumber = playerData.highestLevelCompletedIndex + 1;
-			bool configurationValue = BaseGameInitializer.GetLevelConfiguration("isMiniMapLevel", false);
+			bool isMiniMapLevel = BaseGameInitializer.GetLevelConfiguration("isMiniMapLevel", false);
 			// Mini-map levels pass 9999 so every booster whose unlock level is at or below that
 			// reads as unlocked.
-			if (configurationValue)
+			if (isMiniMapLevel)
 			{
 				levelNumber = 9999;
 			}

@@ -72,16 +72,16 @@ namespace QuameVio.Lannodex
 			// from the start.
 			m_artAnimator.SetInteger("State", 0);
 			m_artAnimator.SetTrigger("Reset");
-			int num = 1;
+			int state = 1;
 			// Priority: current location, then seen and unlocked, then newly unlocked; 1 stays for
 			// locked ones.
 			if (base.ViewModel.IsCurrentLocation)
 			{
-				num = 4;
+				state = 4;
 			}
 			else if (base.ViewModel.IsLocationSeen && !base.ViewModel.LocationIsLocked)
 			{
-				num = 3;
+				state = 3;
 			}
 			else if (!base.ViewModel.IsLocationSeen && !base.ViewModel.LocationIsLocked)
 			{
@@ -90,14 +90,14 @@ namespace QuameVio.Lannodex
 				{
 					AudioManager.instance.PlaySoundEffect(m_unlockSfxClip);
 				}
-				num = 2;
+				state = 2;
 			}
 			// Coming soon overrides every other state.
 			if (base.ViewModel.IsComingSoon)
 			{
-				num = 5;
+				state = 5;
 			}
-			m_artAnimator.SetInteger("State", num);
+			m_artAnimator.SetInteger("State", state);
 		}
 
 		private void SetUnlocksAtText()

@@ -84,16 +84,16 @@ namespace QuameVio.Lannodex
 			CollectionLocationData[] locations = base.ViewModel.GetAllLocations();
 			for (int i = 0; i < locations.Length; i++)
 			{
-				string text = locations[i].Id;
-				LocationItemView instance;
-				if (!base.ViewModel.LocationItemViews.TryGetValue(text, out instance))
+				string locationId = locations[i].Id;
+				LocationItemView locationItemView;
+				if (!base.ViewModel.LocationItemViews.TryGetValue(locationId, out locationItemView))
 				{
-					instance = Object.Instantiate(m_LocationItemViewPrefab, m_listItemParent.transform);
-					base.ViewModel.LocationItemViews[text] = instance;
+					locationItemView = Object.Instantiate(m_LocationItemViewPrefab, m_listItemParent.transform);
+					base.ViewModel.LocationItemViews[locationId] = locationItemView;
 				}
 				LocationItemViewModel locationItemViewModel = new LocationItemViewModel(locations[i], base.ViewModel.CollectionFSM, false);
-				instance.ViewModel = locationItemViewModel;
-				base.ViewModel.LocationItemViewModels[text] = locationItemViewModel;
+				locationItemView.ViewModel = locationItemViewModel;
+				base.ViewModel.LocationItemViewModels[locationId] = locationItemViewModel;
 				if (!locationItemViewModel.IsLocationSeen && !locationItemViewModel.LocationIsLocked)
 				{
 					shouldBadge = true;
@@ -109,17 +109,17 @@ namespace QuameVio.Lannodex
 					base.ViewModel.HandleLocationClicked();
 				};
 			}
-			string item = "comingSoonItem";
-			LocationItemView instance2;
-			if (!base.ViewModel.LocationItemViews.TryGetValue(item, out instance2))
+			string comingSoonId = "comingSoonItem";
+			LocationItemView comingSoonItemView;
+			if (!base.ViewModel.LocationItemViews.TryGetValue(comingSoonId, out comingSoonItemView))
 			{
-				instance2 = Object.Instantiate(m_LocationItemViewPrefab, m_listItemParent.transform);
-				base.ViewModel.LocationItemViews[item] = instance2;
+				comingSoonItemView = Object.Instantiate(m_LocationItemViewPrefab, m_listItemParent.transform);
+				base.ViewModel.LocationItemViews[comingSoonId] = comingSoonItemView;
 			}
 			// The coming-soon tile reuses the last location's data and needs at least one
 			// location, or this indexes out of range.
 			LocationItemViewModel viewModel = new LocationItemViewModel(locations[locations.Length - 1], base.ViewModel.CollectionFSM, true);
-			instance2.ViewModel = viewModel;
+			comingSoonItemView.ViewModel = viewModel;
 			m_badgeObject.SetActive(shouldBadge);
 		}
 

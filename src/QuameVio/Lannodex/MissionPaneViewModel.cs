@@ -12,14 +12,14 @@ namespace QuameVio.Lannodex
         private readonly Action m_heftysPlayButtonClicked;
 
         /// <summary>
-        /// heftysMissionInfo is the next level number (highest completed index + 2).
+        /// levelToBePlayed is the next level number (highest completed index + 2).
         /// </summary>
         public MissionPaneViewModel(IconDatabase iconDatabase, MivilinDatabase mivilinDatabase, MissionInfo currentMissionInfo,
-            int heftysMissionInfo, Action missionPlayButtonClicked, Action heftysPlayButtonClicked)
+            int levelToBePlayed, Action missionPlayButtonClicked, Action heftysPlayButtonClicked)
         {
             m_iconDatabase = iconDatabase;
             m_missionInfo = currentMissionInfo;
-            m_levelToBePlayed = heftysMissionInfo;
+            m_levelToBePlayed = levelToBePlayed;
             m_missionPlayButtonClicked = missionPlayButtonClicked;
             m_heftysPlayButtonClicked = heftysPlayButtonClicked;
         }

@@ -21,7 +21,7 @@ namespace QuameVio.Lannodex.Collection
         /// Cached after the first successful Resources load; stays null (and is retried on each
         /// access) while the asset is missing.
         /// </summary>
-        private static CollectionLocationDatabase MInstance;
+        private static CollectionLocationDatabase instance;
         [SerializeField]
         private string m_cdnFilename = "CollectionLocationDatabase.json";
 
@@ -32,16 +32,16 @@ namespace QuameVio.Lannodex.Collection
         {
             get
             {
-                if (MInstance == null)
+                if (instance == null)
                 {
-                    MInstance = Resources.Load<CollectionLocationDatabase>("CollectionLocationDatabase");
-                    if (MInstance == null)
+                    instance = Resources.Load<CollectionLocationDatabase>("CollectionLocationDatabase");
+                    if (instance == null)
                     {
                         LogIt.Error("CollectionLocationDatabase", "Unable to load CollectionLocationDatabase from Resources.");
                     }
                     else
                     {
-                        // Runs while MInstance is already set, so Instance returns the cached
+                        // Runs while instance is already set, so Instance returns the cached
                         // object here and does not recurse.
                         string json = Instance.GetLatestJson();
                         if (!string.IsNullOrEmpty(json))
@@ -52,7 +52,7 @@ namespace QuameVio.Lannodex.Collection
                         }
                     }
                 }
-                return MInstance;
+                return instance;
             }
         }
 
