@@ -81,7 +81,7 @@ namespace Sony
                 int rewardAmount;
                 string[] split;
                 split = link.Replace("iap-", string.Empty).Split('-');
-                if (Int32.TryParse(split[1].ToString(), out rewardAmount))
+                if (Int32.TryParse(split[1], out rewardAmount))
                 {
                     string productId = "com.sonypicturestelevision.smurfslostvillage." + split[0];
 

@@ -653,7 +653,6 @@ namespace QuameVio.Lannodex
             m_collectionHudManager.MivilinDB.TryGetData(npcId, out mivilinData);
             if (!ModelContainsId(npcId, savedModel))
             {
-                var positionWithScaling = positionNpc;
                 string locationIdForNpc = LannodexSaveService.Instance.playerData.CurrentCollectionLocationId;
                 if (toInventory)
                 {
@@ -662,7 +661,7 @@ namespace QuameVio.Lannodex
 
                 newNpcData[newNpcData.Length - 1] = new NpcPlacematData(npcId,
                     !mivilinData.supressCoins,
-                    positionWithScaling,
+                    positionNpc,
                     locationIdForNpc);
 
                 savedModel.npcs = newNpcData;

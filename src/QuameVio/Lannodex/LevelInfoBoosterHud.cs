@@ -56,14 +56,10 @@ namespace QuameVio.Lannodex
 			{
 				levelNumber = 9999;
 			}
-			bool flag = m_boosterDatabase.BoosterIsLocked(BoosterType.Aimline, levelNumber);
-			m_aimlineButton.isLocked = flag;
-			bool flag2 = m_boosterDatabase.BoosterIsLocked(BoosterType.MoreBubbles, levelNumber);
-			m_moreBubblesButton.isLocked = flag2;
-			bool flag3 = m_boosterDatabase.BoosterIsLocked(BoosterType.QueueExtend, levelNumber);
-			m_queueExtendButton.isLocked = flag3;
-			bool flag4 = m_boosterDatabase.BoosterIsLocked(BoosterType.SuperFill, levelNumber);
-			m_superFillButton.isLocked = flag4;
+			m_aimlineButton.isLocked = m_boosterDatabase.BoosterIsLocked(BoosterType.Aimline, levelNumber);
+			m_moreBubblesButton.isLocked = m_boosterDatabase.BoosterIsLocked(BoosterType.MoreBubbles, levelNumber);
+			m_queueExtendButton.isLocked = m_boosterDatabase.BoosterIsLocked(BoosterType.QueueExtend, levelNumber);
+			m_superFillButton.isLocked = m_boosterDatabase.BoosterIsLocked(BoosterType.SuperFill, levelNumber);
 		}
 
 		/// <summary>

@@ -86,7 +86,7 @@ namespace QuameVio.Lannodex
 			else if (!base.ViewModel.IsLocationSeen && !base.ViewModel.LocationIsLocked)
 			{
 				// The unlock sound plays each time a refresh lands on the newly unlocked state.
-				if ((bool)m_unlockSfxClip)
+				if (m_unlockSfxClip)
 				{
 					AudioManager.instance.PlaySoundEffect(m_unlockSfxClip);
 				}
@@ -109,8 +109,7 @@ namespace QuameVio.Lannodex
 			}
 			// The text is always filled in but only visible while the location is locked.
 			m_unlocksAtText.enabled = base.ViewModel.LocationIsLocked;
-			string text = Localization.GetText("UNLOCKS_AT_1.8") + base.ViewModel.UnlockLevelNumber;
-			m_unlocksAtText.text = text;
+			m_unlocksAtText.text = Localization.GetText("UNLOCKS_AT_1.8") + base.ViewModel.UnlockLevelNumber;
 		}
 
 		private void SetButtonInteractibility()

@@ -50,7 +50,7 @@ namespace QuameVio.Lannodex
 			}
 			// The cached views are destroyed with the children, so a later refresh builds new ones.
 			base.ViewModel.LocationItemViews.Clear();
-			if ((bool)m_ftueButton)
+			if (m_ftueButton)
 			{
 				m_ftueButton.onClick.RemoveListener(HandleFtueButtonClicked);
 			}
@@ -63,14 +63,14 @@ namespace QuameVio.Lannodex
 			// Waits a frame for the grid to lay out the new tiles; toggling the fitter then forces
 			// it to resize the content.
 			yield return new WaitForEndOfFrame();
-			if ((bool)m_contentSizeFitter)
+			if (m_contentSizeFitter)
 			{
 				m_contentSizeFitter.enabled = false;
 				m_contentSizeFitter.enabled = true;
 			}
 			yield return new WaitForEndOfFrame();
 			m_ftueScreenLocation.SetActive(base.ViewModel.ShouldShowFTUELocation);
-			if ((bool)m_ftueButton)
+			if (m_ftueButton)
 			{
 				m_ftueButton.onClick.RemoveListener(HandleFtueButtonClicked);
 				m_ftueButton.onClick.AddListener(HandleFtueButtonClicked);

@@ -51,7 +51,7 @@ namespace QuameVio.Lannodex
                     {
                         // Null is passed through as null, which clears the image rather than
                         // keeping the old sprite.
-                        m_profileImage.sprite = value != null ? value : null;
+                        m_profileImage.sprite = value;
                     }
                 }
                 catch (NullReferenceException)

@@ -351,9 +351,8 @@ namespace QuameVio.Lannodex
                 var mailData = m_mailDatas[i];
                 if (mailData.mailId == mailId)
                 {
-                    MailData md = m_mailDatas[i];
                     // Message was sending a life
-                    if (md.mailMessageType == FbService.MessageType.SentLife)
+                    if (mailData.mailMessageType == FbService.MessageType.SentLife)
                     {
                         // At the heart cap the accept does nothing: no heart, no delete, no
                         // redraw.
@@ -371,15 +370,15 @@ namespace QuameVio.Lannodex
                         Sony.Analytics.Lives_Event(LifeEffector.RECEIVED);
 
                         //update the maildata with the cooresponding request for a life.
-                        md.mailMessageType = FbService.MessageType.RequestLife;
-                        m_mailDatas[i] = md;
+                        mailData.mailMessageType = FbService.MessageType.RequestLife;
+                        m_mailDatas[i] = mailData;
 
                         // The gift is deleted on the server while the local entry is kept as a
                         // request.
                         FbService.instance.DeleteMessageId(mailId, HandleDeleteMessageCallback);
                     }
                     //Message requests heart, obliged, and sends a heart
-                    else if (md.mailMessageType == FbService.MessageType.RequestLife)
+                    else if (mailData.mailMessageType == FbService.MessageType.RequestLife)
                     {
                         List<string> heartSenders = new List<string>();
                         heartSenders.Add(m_mailDatas[i].friendUserId);
