@@ -1,10 +1,8 @@
-using System.Runtime.InteropServices;
 using UnityEngine;
 
 /// <summary>
 /// Holds no fields of its own; the data lives in properties and is persisted through PlayerPrefs.
 /// </summary>
-[StructLayout(LayoutKind.Sequential, Size = 1)]
 public struct LeaderboardUserInfoData
 {
 	private const string FACEBOOK_ID_PREF = "Pref_FacebookFriendsID";
@@ -44,10 +42,10 @@ public struct LeaderboardUserInfoData
 	/// </summary>
 	public static void SaveDataToPref(LeaderboardUserInfoData playerInfo)
 	{
-		PlayerPrefs.SetString("Pref_FacebookFriendsID", playerInfo.FacebookId);
-		PlayerPrefs.SetString("Pref_FacebookFriendsName", playerInfo.FbUserName);
-		PlayerPrefs.SetInt("Pref_FacebookFriendsRank", playerInfo.Rank);
-		PlayerPrefs.SetInt("Pref_FacebookFriendsLevel", playerInfo.Level);
+		PlayerPrefs.SetString(FACEBOOK_ID_PREF, playerInfo.FacebookId);
+		PlayerPrefs.SetString(FACEBOOK_NAME_PREF, playerInfo.FbUserName);
+		PlayerPrefs.SetInt(FACEBOOK_RANK_PREF, playerInfo.Rank);
+		PlayerPrefs.SetInt(FACEBOOK_LEVEL_PREF, playerInfo.Level);
 	}
 
 	/// <summary>
@@ -57,10 +55,10 @@ public struct LeaderboardUserInfoData
 	{
 		return new LeaderboardUserInfoData
 		{
-			FacebookId = PlayerPrefs.GetString("Pref_FacebookFriendsID", string.Empty),
-			FbUserName = PlayerPrefs.GetString("Pref_FacebookFriendsName", string.Empty),
-			Rank = PlayerPrefs.GetInt("Pref_FacebookFriendsRank", 0),
-			Level = PlayerPrefs.GetInt("Pref_FacebookFriendsLevel", 0)
+			FacebookId = PlayerPrefs.GetString(FACEBOOK_ID_PREF, string.Empty),
+			FbUserName = PlayerPrefs.GetString(FACEBOOK_NAME_PREF, string.Empty),
+			Rank = PlayerPrefs.GetInt(FACEBOOK_RANK_PREF, 0),
+			Level = PlayerPrefs.GetInt(FACEBOOK_LEVEL_PREF, 0)
 		};
 	}
 
@@ -69,18 +67,18 @@ public struct LeaderboardUserInfoData
 	/// </summary>
 	public static void SavePrefForSceneChange()
 	{
-		PlayerPrefs.SetInt("CollectionOpenLoaderboardsPref", 1);
+		PlayerPrefs.SetInt(COLLECTION_OPEN_LEADERBOARDS_PREF, 1);
 	}
 
 	public static void ClearPrefForSceneChange()
 	{
-		PlayerPrefs.SetInt("CollectionOpenLoaderboardsPref", 0);
+		PlayerPrefs.SetInt(COLLECTION_OPEN_LEADERBOARDS_PREF, 0);
 	}
 
 	public static bool PrefSetForSceneChange()
 	{
 		// Only the exact value 1 counts as set; any other stored number reads as false.
-		int prefValue = PlayerPrefs.GetInt("CollectionOpenLoaderboardsPref", 0);
+		int prefValue = PlayerPrefs.GetInt(COLLECTION_OPEN_LEADERBOARDS_PREF, 0);
 		if (prefValue == 1)
 		{
 			return true;

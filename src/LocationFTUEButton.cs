@@ -23,6 +23,6 @@ public class LocationFTUEButton : MonoBehaviour
 		}
 		// Needs an object named CollectionController with a PlayMakerFSM in the scene, or this
 		// throws.
-		GameObject.Find("CollectionController").GetComponent<PlayMakerFSM>().SendEvent("LocationBackgroundChange");
+		GameObject.Find("CollectionController").GetComponent<PlayMakerFSM>().SendEvent(EventName);
 	}
 }

@@ -147,7 +147,7 @@ public class LocationItemViewModel : BaseViewModel, ILocationItemViewModel, IVie
 			// Saved before the FSM event so the new location is stored even if the background
 			// change fails.
 			QuameVio.Lannodex.LannodexSaveService.Instance.Save();
-			m_collectionFsm.SendEvent("LocationBackgroundChange");
+			m_collectionFsm.SendEvent(EventName);
 		}
 	}
 
