@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds no fields of its own; the data lives in properties and is persisted through PlayerPrefs.
+/// The data lives in properties and is persisted through PlayerPrefs.
 /// </summary>
 public struct LeaderboardUserInfoData
 {
